@@ -1,7 +1,4 @@
-using PRINETECStructure;
 using log4net;
-using match2d;
-using Match2D;
 using netDxf;
 using netDxf.Entities;
 using netDxf.Tables;

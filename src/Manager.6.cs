@@ -4,7 +4,6 @@ using System.Linq;
 using netDxf.Blocks;
 using netDxf.Tables;
 using netDxf.Entities;
-using netDxf.Objects;
 using netDxf;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

@@ -9,7 +9,6 @@ using netDxf.Entities;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.IO;
-using PolygonHatchFill;
 using log4net;
 
 namespace Converter
@@ -187,7 +186,7 @@ namespace Converter
             }
             else
             {
-                drawDimension(wallBlock, mArrangeLines, mColorLines);
+                drawDimension(wallBlock, mColorLines, mArrangeLines);
 
             }
             Insert insert = new Insert(wallBlock);
