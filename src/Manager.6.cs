@@ -191,7 +191,7 @@ namespace Converter
                     insert.Layer = goodsLayer;
                     insert.Rotation = (rx / Math.PI) * 180 - 90;
                     insert.Position = position;
-                    insert.Scale = new Vector3(diffX / cabinetMiddle[0], diffY / cabinetMiddle[1], 1);
+                    insert.Scale = new Vector3(diffX / cabinetSizeMiddleDS[0], diffY / cabinetSizeMiddleDS[1], 1);
                     block.Entities.Add(insert);
                 }
             }
