@@ -42,11 +42,18 @@ namespace netDxf
         {
             private readonly DxfDocument doc = new DxfDocument();
             private readonly Dictionary<string, Block> blocks = new Dictionary<string, Block>();
+            private readonly Dictionary<string, DimensionStyle> dimStyles = new Dictionary<string, DimensionStyle>();
 
             private Block GetBlock(string name)
             {
                 if (!blocks.TryGetValue(name, out Block block)) blocks[name] = block = new Block(name);
                 return block;
+            }
+
+            private DimensionStyle GetStyle(string name)
+            {
+                if (!dimStyles.TryGetValue(name, out DimensionStyle style)) dimStyles[name] = style = new DimensionStyle(name);
+                return style;
             }
 
             private Layer GetLayer(string name)
@@ -73,6 +80,17 @@ namespace netDxf
                     else if (section == "TABLES" && type == "LAYER")
                     {
                         GetLayer(name).Color = new AciColor((short)Math.Abs(Number(record, 62, 7)));
+                    }
+                    else if (section == "TABLES" && type == "DIMSTYLE")
+                    {
+                        DimensionStyle style = GetStyle(name);
+                        style.TextHeight = Number(record, 140, style.TextHeight);
+                        style.ArrowSize = Number(record, 41, style.ArrowSize);
+                        style.TextOffset = Number(record, 147, style.TextOffset);
+                        style.LengthPrecision = (short)Number(record, 271, style.LengthPrecision);
+                        style.ExtLineExtend = Number(record, 44, style.ExtLineExtend);
+                        style.ExtLineOffset = Number(record, 42, style.ExtLineOffset);
+                        if (Number(record, 142, 0) > 0) style.DimArrow1 = style.DimArrow2 = DimensionArrowhead.ArchitecturalTick;
                     }
                     else if (section == "BLOCKS" && type == "BLOCK")
                     {
@@ -155,14 +173,40 @@ namespace netDxf
                         Wipeout wipeout = new Wipeout();
                         Vector3 origin = Point(record, 10), u = Point(record, 11), v = Point(record, 12);
                         double rows = Number(record, 23, 1);
-                        List<double> xs = record.Where(p => p.Code == 14).Select(p => Parse(p.Value)).ToList();
-                        List<double> ys = record.Where(p => p.Code == 24).Select(p => Parse(p.Value)).ToList();
-                        for (int i = 0; i < xs.Count; i++)
+                        foreach (Vector2 pixel in Points(record, 14))
                         {
-                            double px = xs[i] + 0.5, py = rows - ys[i] - 0.5;
+                            double px = pixel.X + 0.5, py = rows - pixel.Y - 0.5;
                             wipeout.ClippingBoundary.Vertexes.Add(new Vector2(origin.X + u.X * px + v.X * py, origin.Y + u.Y * px + v.Y * py));
                         }
                         return wipeout;
+                    case "LEADER":
+                        return new Leader(Points(record, 10));
+                    case "HATCH":
+                        // Only line edges are read; a path of another kind comes back empty.
+                        List<List<EntityObject>> paths = new List<List<EntityObject>>();
+                        for (int i = 0; i < record.Count; i++)
+                        {
+                            if (record[i].Code == 93) paths.Add(new List<EntityObject>());
+                            else if (record[i].Code == 72 && record[i].Value == "1" && paths.Count > 0 && i + 4 < record.Count && record[i + 1].Code == 10)
+                            {
+                                paths.Last().Add(new Line(new Vector2(Parse(record[i + 1].Value), Parse(record[i + 2].Value)), new Vector2(Parse(record[i + 3].Value), Parse(record[i + 4].Value))));
+                            }
+                        }
+                        return new Hatch(new HatchPattern(Text(record, 2, "SOLID")), paths.Select(p => new HatchBoundaryPath(p)).ToList(), false);
+                    case "DIMENSION":
+                        DimensionStyle dimStyle = GetStyle(Text(record, 3, "Standard"));
+                        int kind = (int)Number(record, 70, 0) & 7;
+                        if (kind == 4)
+                        {
+                            Vector3 center = Point(record, 10), onCurve = Point(record, 15);
+                            return new RadialDimension(new Vector2(onCurve.X, onCurve.Y), new Vector2(center.X, center.Y), Number(record, 40, 0), dimStyle);
+                        }
+                        if (kind > 1) return null;
+                        Vector3 first = Point(record, 13), second = Point(record, 14), onLine = Point(record, 10);
+                        double rotation = Number(record, 50, 0), radians = rotation * Math.PI / 180;
+                        // The offset is the dimension line's distance to the left of the points' middle, along the rotation.
+                        double offset = -(onLine.X - (first.X + second.X) / 2) * Math.Sin(radians) + (onLine.Y - (first.Y + second.Y) / 2) * Math.Cos(radians);
+                        return new LinearDimension(new Vector2(first.X, first.Y), new Vector2(second.X, second.Y), offset, rotation, dimStyle);
                     default:
                         return null;
                 }
@@ -183,6 +227,13 @@ namespace netDxf
             {
                 string text = Text(record, code, null);
                 return text == null ? fallback : Parse(text);
+            }
+
+            private static List<Vector2> Points(List<(int Code, string Value)> record, int code)
+            {
+                List<double> xs = record.Where(p => p.Code == code).Select(p => Parse(p.Value)).ToList();
+                List<double> ys = record.Where(p => p.Code == code + 10).Select(p => Parse(p.Value)).ToList();
+                return xs.Zip(ys, (x, y) => new Vector2(x, y)).ToList();
             }
 
             private static Vector3 Point(List<(int Code, string Value)> record, int code, Vector3 fallback = default)
