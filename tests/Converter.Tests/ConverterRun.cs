@@ -1,6 +1,10 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using Xunit;
+
+// The runs share the executable's Converter.log, so they go one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Converter.Tests
 {
