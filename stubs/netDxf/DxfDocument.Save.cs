@@ -464,7 +464,7 @@ namespace netDxf
                     foreach ((Vector2 point, Vector2 foot) in new[] { (linear.FirstReferencePoint, from), (linear.SecondReferencePoint, to) })
                     {
                         Vector2 dir = Unit(point, foot);
-                        double length = Math.Sqrt((foot.X - point.X) * (foot.X - point.X) + (foot.Y - point.Y) * (foot.Y - point.Y));
+                        double length = Distance(point, foot);
                         if (length > style.ExtLineOffset) lines.Add(Segment(point, dir, style.ExtLineOffset, length + style.ExtLineExtend));
                     }
                 }
@@ -489,13 +489,7 @@ namespace netDxf
                 double angle = Math.Atan2(along.Y, along.X);
                 if (angle > Math.PI / 2 || angle <= -Math.PI / 2) angle += Math.PI;
                 double lift = style.TextOffset + style.TextHeight / 2;
-                Pair(0, "MTEXT");
-                Pair(5, Next());
-                Pair(330, owner);
-                Pair(100, "AcDbEntity");
-                Pair(8, "0");
-                Pair(62, 0);
-                Pair(100, "AcDbMText");
+                Head("MTEXT", new MText { Color = new AciColor(0) }, owner, "AcDbMText");
                 Point(10, (from.X + to.X) / 2 - Math.Sin(angle) * lift, (from.Y + to.Y) / 2 + Math.Cos(angle) * lift, 0);
                 Pair(40, style.TextHeight);
                 Pair(71, 5);
@@ -505,9 +499,14 @@ namespace netDxf
                 Point(11, Math.Cos(angle), Math.Sin(angle), 0);
             }
 
+            private static double Distance(Vector2 from, Vector2 to)
+            {
+                return Math.Sqrt((to.X - from.X) * (to.X - from.X) + (to.Y - from.Y) * (to.Y - from.Y));
+            }
+
             private static Vector2 Unit(Vector2 from, Vector2 to)
             {
-                double length = Math.Sqrt((to.X - from.X) * (to.X - from.X) + (to.Y - from.Y) * (to.Y - from.Y));
+                double length = Distance(from, to);
                 return length == 0 ? new Vector2(1, 0) : new Vector2((to.X - from.X) / length, (to.Y - from.Y) / length);
             }
 
