@@ -489,7 +489,7 @@ namespace Converter
                         // 1. The longer of the two is trimmed to where the shorter one ends. The
                         // shorter one goes to lines_2 as a single line, and both indices are used
                         // up.
-                        if (((next.rotation - cur.rotation + 360) % 360) > 179 && ((next.rotation - cur.rotation + 360) % 360) < 181)
+                        if (lineIndex + 1 < lines.Count && ((next.rotation - cur.rotation + 360) % 360) > 179 && ((next.rotation - cur.rotation + 360) % 360) < 181)
                         {
                             // The current line is longer, so its end moves to the next line's end.
                             // Horizontal lines keep their own Y and take the next line's X.
@@ -550,7 +550,7 @@ namespace Converter
                             continue;
 
                         }
-                        else if (((underlying.rotation - cur.rotation + 360) % 360) > 179 && ((underlying.rotation - cur.rotation + 360) % 360) < 181 && Math.Abs(underlying.c - cur.c) < 0.001)
+                        else if (lineIndex + 2 < lines.Count && ((underlying.rotation - cur.rotation + 360) % 360) > 179 && ((underlying.rotation - cur.rotation + 360) % 360) < 181 && Math.Abs(underlying.c - cur.c) < 0.001)
                         {
 
                             if (cur.length > underlying.length)
@@ -609,8 +609,8 @@ namespace Converter
 
                             }
                             // This skips the next two lines because they have already been written
-                            // or moved to lines_2. Indices wrap with %, so the first lines can be
-                            // visited again near the end of the list.
+                            // or moved to lines_2. Partners are only taken before the list's end, so
+                            // the first lines, already written, are not paired again.
                             lineIndex += 2;
                             continue;
 
@@ -678,8 +678,8 @@ namespace Converter
 
                     foreach (JObject obj in lines)
                     {
-                        LineFormula curL = new LineFormula((Double)((JObject)obj["startPoint"])["x"], (Double)((JObject)obj["startPoint"])["y"],
-                        (Double)((JObject)obj["endPoint"])["x"], (Double)((JObject)obj["endPoint"])["y"]);
+                        LineFormula curL = new LineFormula((Double)((JObject)obj["startPoint"])["x"] * 100, (Double)((JObject)obj["startPoint"])["y"] * 100,
+                        (Double)((JObject)obj["endPoint"])["x"] * 100, (Double)((JObject)obj["endPoint"])["y"] * 100);
                         dxf.AddEntity(curL.line);
 
                     }
@@ -688,8 +688,8 @@ namespace Converter
                     // the JSON separately under singleLines.
                     foreach (JObject obj in lines_2)
                     {
-                        LineFormula curL = new LineFormula((Double)((JObject)obj["startPoint"])["x"], (Double)((JObject)obj["startPoint"])["y"],
-                        (Double)((JObject)obj["endPoint"])["x"], (Double)((JObject)obj["endPoint"])["y"]);
+                        LineFormula curL = new LineFormula((Double)((JObject)obj["startPoint"])["x"] * 100, (Double)((JObject)obj["startPoint"])["y"] * 100,
+                        (Double)((JObject)obj["endPoint"])["x"] * 100, (Double)((JObject)obj["endPoint"])["y"] * 100);
                         dxf.AddEntity(curL.line);
 
                     }

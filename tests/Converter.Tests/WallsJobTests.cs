@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using netDxf;
@@ -34,7 +35,30 @@ namespace Converter.Tests
             Assert.Equal(8, room.Lines.Count);
             Assert.All(room.Lines, l => Assert.Equal("1", l.Layer.Name));
             Assert.Contains(room.Lines, l => l.StartPoint.X == -12 && l.StartPoint.Y == -12 && l.EndPoint.X == -12 && l.EndPoint.Y == 312);
-            Assert.True(File.Exists(Path.Combine(dir, "walls.dxf")));
+            // The whole plan draws every output line at the drawing's scale, 100 to each JSON unit.
+            DxfDocument plan = DxfDocument.Load(Path.Combine(dir, "walls.dxf"));
+            foreach (JToken l in rooms.SelectMany(r => r["wallLines"].Concat(r["singleLines"])))
+            {
+                Assert.Contains(plan.Lines, p => Math.Abs(p.StartPoint.X - (double)l["startPoint"]["x"] * 100) < 1e-6 && Math.Abs(p.StartPoint.Y - (double)l["startPoint"]["y"] * 100) < 1e-6
+                    && Math.Abs(p.EndPoint.X - (double)l["endPoint"]["x"] * 100) < 1e-6 && Math.Abs(p.EndPoint.Y - (double)l["endPoint"]["y"] * 100) < 1e-6);
+            }
+        }
+
+        [Fact]
+        public void WallListStartingInsideAStubGivesEachWallLineOnce()
+        {
+            // Room 2's list starts with the stub's way back, so the stub's way out comes last.
+            string input = ConverterRun.CopyExample("walls.json");
+            JObject json = JObject.Parse(File.ReadAllText(input));
+            JArray walls = (JArray)json["InRooms"][1]["InWalls"];
+            json["InRooms"][1]["InWalls"] = new JArray(walls.Skip(3).Concat(walls.Take(3)));
+            File.WriteAllText(input, json.ToString());
+            ConverterRun.Run("-i", input);
+
+            JArray rooms = JArray.Parse(File.ReadAllText(Path.Combine(Path.GetDirectoryName(input), "wallsout.json")));
+            string[] segments = rooms[1]["wallLines"].Select(l => string.Join(" ", new[] { l["startPoint"], l["endPoint"] }
+                .Select(p => p["x"] + "," + p["y"]).OrderBy(p => p))).ToArray();
+            Assert.Equal(segments.Length, segments.Distinct().Count());
         }
 
         [Fact]
