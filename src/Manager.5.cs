@@ -61,6 +61,7 @@ namespace Converter
                         foreach (Vector2 vector2  in wipeout.ClippingBoundary.Vertexes){
                             lwPolyline.Vertexes.Add(new LwPolylineVertex(vector2.X, vector2.Y));
                         }
+                        lwPolyline.IsClosed = true;
                         block.Entities.Add(lwPolyline);
                     }
                 }
@@ -151,12 +152,10 @@ namespace Converter
                             // vertices.
                             double delta = (arc.StartAngle != 0 && arc.EndAngle != 0) ? ((int)Math.Abs(arc.EndAngle - arc.StartAngle) / 2) + 2 : 180;
                             LwPolyline points = arc.ToPolyline((int)delta);
-                            for(var j = 0; j < points.Vertexes.Count; j++)
+                            for(var j = 0; j < points.Vertexes.Count - 1; j++)
                             {
                                 Vector2 startPoint = new Vector2(points.Vertexes[j].Position.X * points.Normal.Z, points.Vertexes[j].Position.Y);
-                                // The modulo pairs the last vertex with the first, so every vertex
-                                // starts a segment, including the one that joins the end back to
-                                // the start.
+                                // The arc is open, so the last vertex starts no segment.
                                 Vector2 endPoint = new Vector2(points.Vertexes[(j + 1) % points.Vertexes.Count].Position.X * points.Normal.Z, points.Vertexes[(j + 1) % points.Vertexes.Count].Position.Y);
                                 lines.Add(new Line(startPoint, endPoint));
                             }

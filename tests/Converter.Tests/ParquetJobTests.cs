@@ -16,7 +16,8 @@ namespace Converter.Tests
             JArray contours = (JArray)JObject.Parse(File.ReadAllText(Path.ChangeExtension(input, "json")))["contours"];
             // The line, not the zero-length one; 3 lines and a 180° arc of 92 points from the lwpolyline;
             // 2 polyline lines; a 90° arc of 47 points; an ellipse from angle 0, so of 180 points.
-            Assert.Equal(1 + 3 + 92 + 2 + 47 + 180, contours.Count);
+            // An open arc of n points gives n - 1 segments; the closed ellipse gives n.
+            Assert.Equal(1 + 3 + 91 + 2 + 46 + 180, contours.Count);
             double[] xs = contours.SelectMany(c => c).Select(p => (double)p["x"]).ToArray();
             double[] ys = contours.SelectMany(c => c).Select(p => (double)p["y"]).ToArray();
             Assert.Equal(-xs.Max(), xs.Min(), 6);
