@@ -56,8 +56,8 @@ namespace Converter
                     {
                         Wipeout wipeout = (Wipeout)child;
                         LwPolyline lwPolyline = new LwPolyline();
-                        // Each Wipeout's clipping boundary becomes a lightweight polyline with the
-                        // same vertices. The polyline's Closed flag is left at its default.
+                        // Each Wipeout's clipping boundary becomes a closed lightweight polyline
+                        // with the same vertices.
                         foreach (Vector2 vector2  in wipeout.ClippingBoundary.Vertexes){
                             lwPolyline.Vertexes.Add(new LwPolylineVertex(vector2.X, vector2.Y));
                         }
@@ -187,7 +187,7 @@ namespace Converter
                             // 2. For example, 30° to 90° gives 31 vertices.
                             double delta = (arc.StartAngle != 0 && arc.EndAngle != 0) ? ((int)Math.Abs(arc.EndAngle - arc.StartAngle) / 2) + 1 : 180;
                             LwPolyline points = arc.ToPolyline((int)delta);
-                            for (var j = 0; j < points.Vertexes.Count; j++)
+                            for (var j = 0; j < points.Vertexes.Count - 1; j++)
                             {
                                 Vector2 startPoint = new Vector2(points.Vertexes[j].Position.X * points.Normal.Z, points.Vertexes[j].Position.Y);
                                 Vector2 endPoint = new Vector2(points.Vertexes[(j + 1) % points.Vertexes.Count].Position.X * points.Normal.Z, points.Vertexes[(j + 1) % points.Vertexes.Count].Position.Y);
@@ -221,7 +221,7 @@ namespace Converter
 
                     double delta = (arc.StartAngle != 0 && arc.EndAngle != 0) ? ((int)Math.Abs(arc.EndAngle - arc.StartAngle) / 2) + 2 : 180;
                     LwPolyline points = arc.ToPolyline((int)delta);
-                    for (var j = 0; j < points.Vertexes.Count; j++)
+                    for (var j = 0; j < points.Vertexes.Count - 1; j++)
                     {
                         Vector2 startPoint = new Vector2(points.Vertexes[j].Position.X * points.Normal.Z, points.Vertexes[j].Position.Y);
                         Vector2 endPoint = new Vector2(points.Vertexes[(j + 1) % points.Vertexes.Count].Position.X * points.Normal.Z, points.Vertexes[(j + 1) % points.Vertexes.Count].Position.Y);

@@ -21,8 +21,9 @@ namespace Converter.Tests
             Assert.All(insert.Block.Entities, e => Assert.Equal("0", e.Layer.Name));
             Assert.Equal("A1", insert.Block.Entities.OfType<Text>().Single().Value);
             // The wipeout's boundary, from its corner (20,5) and its 60 x 35 pixel.
-            Assert.Equal(new[] { 20.0, 5, 80, 5, 80, 40, 20, 40, 20, 5 },
-                insert.Block.Entities.OfType<LwPolyline>().Single().Vertexes.SelectMany(v => new[] { v.Position.X, v.Position.Y }));
+            LwPolyline boundary = insert.Block.Entities.OfType<LwPolyline>().Single();
+            Assert.Equal(new[] { 20.0, 5, 80, 5, 80, 40, 20, 40, 20, 5 }, boundary.Vertexes.SelectMany(v => new[] { v.Position.X, v.Position.Y }));
+            Assert.True(boundary.IsClosed);
         }
 
         [Fact]
