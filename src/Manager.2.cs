@@ -266,8 +266,8 @@ namespace Converter
                                         double rotationAngle = -(double)((JObject)pos.GetValue("rotation")).GetValue("angle");
                                         //旋转后的多段线
                                         LwPolyline polyline = new LwPolyline();
-                                        X = new List<double>();
-                                        Y = new List<double>();
+                                        List<double> pieceX = new List<double>();
+                                        List<double> pieceY = new List<double>();
                                         foreach (LwPolylineVertex point in template.Vertexes)
                                         {
                                             // The template is moved by the piece offset, with the
@@ -284,14 +284,14 @@ namespace Converter
                                             // it.
                                             double rotatedX = (x - rotationX) * Math.Cos(rotationAngle) + (y - rotationY) * Math.Sin(rotationAngle) + rotationX;
                                             double rotatedY = -(x - rotationX) * Math.Sin(rotationAngle) + (y - rotationY) * Math.Cos(rotationAngle) + rotationY;
-                                            X.Add(rotatedX);
-                                            Y.Add(rotatedY);
+                                            pieceX.Add(rotatedX);
+                                            pieceY.Add(rotatedY);
                                             polyline.Vertexes.Add(new LwPolylineVertex(rotatedX, rotatedY));
                                         }
 
                                         // The same minimum-10 label sizing as for border pieces,
                                         // taken from the rotated extents.
-                                        var size = (int)(Y.Max() - Y.Min()) / 10 > 10 ? (int)(Y.Max() - Y.Min()) / 10 : 10;
+                                        var size = (int)(pieceY.Max() - pieceY.Min()) / 10 > 10 ? (int)(pieceY.Max() - pieceY.Min()) / 10 : 10;
                                         polyline.IsClosed = true;
                                         polyline.Color = AciColor.LightGray;
                                         temple1.Entities.Add(polyline);
@@ -299,7 +299,7 @@ namespace Converter
                                         MText text = new MText();
                                         emptyIndex++;
                                         text.Value = line.Name;
-                                        text.Position = new Vector3(X.Sum() / X.Count - text.Value.Length * 0.5 * size, Y.Sum() / Y.Count, 0);
+                                        text.Position = new Vector3(pieceX.Sum() / pieceX.Count - text.Value.Length * 0.5 * size, pieceY.Sum() / pieceY.Count, 0);
                                         text.Height = size;
                                         temple2.Entities.Add(text);
 
@@ -317,8 +317,8 @@ namespace Converter
                                         {
                                             JObject obj = new JObject();
                                             obj.Add("name", curve.Name + line.Name);
-                                            obj.Add("x", X.Sum() / X.Count);
-                                            obj.Add("y", Y.Sum() / Y.Count);
+                                            obj.Add("x", pieceX.Sum() / pieceX.Count);
+                                            obj.Add("y", pieceY.Sum() / pieceY.Count);
                                             obj.Add("isBorder", false);
                                             // length2 and width2 are computed but only length and
                                             // width are stored; no rectangle check is made on this
@@ -845,8 +845,8 @@ namespace Converter
                                         double rotationAngle = -(double)((JObject)pos.GetValue("rotation")).GetValue("angle");
                                         //旋转后的多段线
                                         LwPolyline polyline = new LwPolyline();
-                                        X = new List<double>();
-                                        Y = new List<double>();
+                                        List<double> pieceX = new List<double>();
+                                        List<double> pieceY = new List<double>();
                                         foreach (LwPolylineVertex point in template.Vertexes)
                                         {
                                             // The offset is added on X and subtracted on Y,
@@ -855,8 +855,8 @@ namespace Converter
                                             double y = point.Position.Y - (double)pos["y"] * 100 * tileScale;
                                             double rotatedX = (x - rotationX) * Math.Cos(rotationAngle) + (y - rotationY) * Math.Sin(rotationAngle) + rotationX;
                                             double rotatedY = -(x - rotationX) * Math.Sin(rotationAngle) + (y - rotationY) * Math.Cos(rotationAngle) + rotationY;
-                                            X.Add(rotatedX);
-                                            Y.Add(rotatedY);
+                                            pieceX.Add(rotatedX);
+                                            pieceY.Add(rotatedY);
                                             polyline.Vertexes.Add(new LwPolylineVertex(rotatedX, rotatedY));
                                         }
                                         polyline.IsClosed = true;
@@ -865,7 +865,7 @@ namespace Converter
                                         temple2.Entities.Add((LwPolyline)polyline.Clone());
                                         text = new MText();
                                         text.Value = line.Name;
-                                        text.Position = new Vector3(X.Sum() / X.Count - text.Value.Length * 0.5 * size, Y.Sum() / Y.Count, 0);
+                                        text.Position = new Vector3(pieceX.Sum() / pieceX.Count - text.Value.Length * 0.5 * size, pieceY.Sum() / pieceY.Count, 0);
                                         text.Height = size;
                                         temple2.Entities.Add(text);
 
@@ -879,8 +879,8 @@ namespace Converter
                                         {
                                             JObject obj1 = new JObject();
                                             obj1.Add("name", curve.Name + line.Name);
-                                            obj1.Add("x", X.Sum() / X.Count);
-                                            obj1.Add("y", Y.Sum() / Y.Count);
+                                            obj1.Add("x", pieceX.Sum() / pieceX.Count);
+                                            obj1.Add("y", pieceY.Sum() / pieceY.Count);
                                             obj1.Add("isBorder", true);
                                             curveNameList.Add(obj1);
                                             haveName = false;
@@ -899,8 +899,8 @@ namespace Converter
                                         {
                                             JObject obj1 = new JObject();
                                             obj1.Add("name", curve.Name + line.Name);
-                                            obj1.Add("x", -(double)pos["y"] * 100 * tileScale + X.Sum() / X.Count);
-                                            obj1.Add("y", -(double)pos["x"] * 100 * tileScale + Y.Sum() / Y.Count);
+                                            obj1.Add("x", (double)pos["x"] * 100 * tileScale + X.Sum() / X.Count);
+                                            obj1.Add("y", -(double)pos["y"] * 100 * tileScale + Y.Sum() / Y.Count);
                                             obj1.Add("isBorder", true);
                                             curveNameList.Add(obj1);
                                             haveName = false;
@@ -966,7 +966,7 @@ namespace Converter
                     leader.Color = AciColor.Red;
                     MText label = new MText();
                     label.Value = (string)item["name"];
-                    label.Position = new Vector3(offsetsFix[2] + 600 - offsetsFix[0], offsetsFix[3] - offsetsFix[1] - 100 * i, 0);
+                    label.Position = new Vector3(offsetsFix[2] + 600, -100 * i, 0);
                     label.Height = 80;
                     tileSchemeWithName.Entities.Add(leader);
                     tileSchemeWithName.Entities.Add(label);

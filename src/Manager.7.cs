@@ -201,10 +201,10 @@ namespace Converter
                     List<double> tilesCountourX = new List<double>();
                     for (int i = 0; i < tilesCountour.Count; i++)
                     {
-                        tilesCountourX.Add(-(double)((JObject)tilesCountour[i])["x"] * tileScale * 100);
+                        tilesCountourX.Add(-(double)((JObject)tilesCountour[i])["y"] * tileScale * 100);
                     }
-                    // The row height is the largest x-span among the kept shapes. The same value
-                    // spaces every row of this group.
+                    // The row height is the largest y-span, the drawn height, among the kept
+                    // shapes. The same value spaces every row of this group.
                     maxTileHeight = maxTileHeight < tilesCountourX.Max() - tilesCountourX.Min()
                         ? tilesCountourX.Max() - tilesCountourX.Min()
                         : maxTileHeight;
