@@ -190,15 +190,16 @@ namespace Converter
             }
             wallblock.Entities.Add(wall);
 
+            // Restores the caller's list order, which the earlier Reverse changed.
+            lineFormulaList.Reverse();
 
             foreach (LineFormula lineFormula in lineFormulaList.GetRange(0, lineFormulaList.Count - 1))
             {
                 //绘制墙体分割墙
+                lastLengthCount += lineFormula.length;
                 Line adWallLine = new Line(new Vector2(lastLengthCount, 0), new Vector2(lastLengthCount, wallHeight));
                 wallblock.Entities.Add(adWallLine);
             }
-            // Restores the caller's list order, which the earlier Reverse changed.
-            lineFormulaList.Reverse();
             return new Insert(wallblock);
         }
 
