@@ -516,7 +516,7 @@ namespace Converter
                     //宽度
                     var width = (double)furn.GetValue("box")[1] * 100;
                     //中心点
-                    Vector3 center = new Vector3(-(double)furn.GetValue("position")["z"] * 100 - offsetsFix[0], -(double)furn.GetValue("position")["x"] * 100 - offsetsFix[1], ((double)furn.GetValue("position")["z"] * 100));
+                    Vector3 center = new Vector3(-(double)furn.GetValue("position")["z"] * 100 - offsetsFix[0], -(double)furn.GetValue("position")["x"] * 100 - offsetsFix[1], ((double)furn.GetValue("position")["y"] * 100));
                     Vector3 furnScale = new Vector3((double)furn.GetValue("scale")["z"], (double)furn.GetValue("scale")["x"], (double)furn.GetValue("scale")["y"]);
 
                     //长度宽度调换

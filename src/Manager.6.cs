@@ -22,7 +22,7 @@ namespace Converter
         {
             double diffX = (double)furn.GetValue("box")[0] * 100;
             double diffY = (double)furn.GetValue("box")[1] * 100;
-            Vector3 position = new Vector3(-(double)furn.GetValue("position")["z"] * 100, -(double)furn.GetValue("position")["x"] * 100, (double)furn.GetValue("position")["z"] * 100);
+            Vector3 position = new Vector3(-(double)furn.GetValue("position")["z"] * 100, -(double)furn.GetValue("position")["x"] * 100, (double)furn.GetValue("position")["y"] * 100);
             Vector3 scale = new Vector3((double)furn.GetValue("scale")["z"], (double)furn.GetValue("scale")["x"], (double)furn.GetValue("scale")["y"]);
 
             double d2 = diffY / 2;
@@ -151,10 +151,10 @@ namespace Converter
             }
             else if ((string)furn.GetValue("furnSet") == "sofa")
             {
-                line1.Layer = windowDoorLayer;
-                line2.Layer = windowDoorLayer;
-                line3.Layer = windowDoorLayer;
-                line4.Layer = windowDoorLayer;
+                line1.Layer = goodsLayer;
+                line2.Layer = goodsLayer;
+                line3.Layer = goodsLayer;
+                line4.Layer = goodsLayer;
 
                 hatch.Layer = windowDoorLayer;
 
