@@ -541,7 +541,7 @@ namespace Converter
                                 Vector2 intersection3 = lines[(lines.Count - 1 + k) % lines.Count].getNormalIntersection(lines[k]);
                                 if (Math.Abs(intersection3.X - intersection1.X) < 0.01 && Math.Abs(intersection3.Y - intersection1.Y) < 0.01)
                                 {
-                                    RadialDimension arc = new RadialDimension(new Vector2(lines[k].line.StartPoint.X, lines[k].line.StartPoint.Y), intersection3, 200, arcTileDimStyle);
+                                    RadialDimension arc = new RadialDimension(intersection3, new Vector2(lines[k].line.StartPoint.X, lines[k].line.StartPoint.Y), 200, arcTileDimStyle);
                                     arc.Layer = dimLayer;
                                     block.Entities.Add(arc);
                                 } else

@@ -344,7 +344,7 @@ namespace Converter
                             i++;
                             continue;
                         }
-                        RadialDimension points = new RadialDimension(new Vector2(lineList[i].line.StartPoint.X, lineList[i].line.StartPoint.Y), poi, 200, arcTileDimStyle);
+                        RadialDimension points = new RadialDimension(poi, new Vector2(lineList[i].line.StartPoint.X, lineList[i].line.StartPoint.Y), 200, arcTileDimStyle);
                         points.Layer = dimLayer;
                         tileBlock.Entities.Add(points);
                         i++;

@@ -199,7 +199,7 @@ namespace netDxf
                         if (kind == 4)
                         {
                             Vector3 center = Point(record, 10), onCurve = Point(record, 15);
-                            return new RadialDimension(new Vector2(onCurve.X, onCurve.Y), new Vector2(center.X, center.Y), Number(record, 40, 0), dimStyle);
+                            return new RadialDimension(new Vector2(center.X, center.Y), new Vector2(onCurve.X, onCurve.Y), Number(record, 40, 0), dimStyle);
                         }
                         if (kind > 1) return null;
                         Vector3 first = Point(record, 13), second = Point(record, 14), onLine = Point(record, 10);

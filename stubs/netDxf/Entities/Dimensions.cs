@@ -53,7 +53,7 @@ namespace netDxf.Entities
     /// <summary>Measures the distance between a point on a curve and the curve's centre.</summary>
     public class RadialDimension : Dimension
     {
-        public RadialDimension(Vector2 referencePoint, Vector2 centerPoint, double offset, DimensionStyle style)
+        public RadialDimension(Vector2 centerPoint, Vector2 referencePoint, double offset, DimensionStyle style)
         {
             FirstReferencePoint = referencePoint;
             SecondReferencePoint = centerPoint;
