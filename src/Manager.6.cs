@@ -347,6 +347,7 @@ namespace Converter
                 // entries. tmpKey is the widest tile extent in X and sets the row height. tmpModel
                 // is the first non-empty model name.
                 int key = 0;
+                int drawnCount = 0;
                 double tmpKey = 0;
                 string tmpModel = "";
                 foreach (JProperty tile in tileJson.Properties())
@@ -381,6 +382,7 @@ namespace Converter
                     {
                         JArray tileOffset = (JArray)eachTileJson.GetValue("offsets");
                         key = key + tileOffset.Count;
+                        drawnCount++;
 
                         List<double> allX = new List<double>();
                         for (int k = 0; k < tileCountour.Count; k++)
@@ -576,7 +578,7 @@ namespace Converter
                         // The cursor drops a row after every ninth tile, but not after the last
                         // tile of the material. The final -1400 then provides the gap before the
                         // next material.
-                        if (j % 9 == 0 && j != tileJson.Properties().Count())
+                        if (j % 9 == 0 && j != drawnCount)
                         {
                             yy = yy - tmpKey - 700;
                         }

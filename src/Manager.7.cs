@@ -165,6 +165,7 @@ namespace Converter
                 JObject wallTileGraph = (JObject)wallTiles.GetValue(item.Name);
                 if (wallTileGraph.Properties().Count() == 0) continue;
                 tileCount = 0;
+                int shapeCount = 0;
                 double maxTileHeight = 0;
                 type = "";
                 foreach (var tiles in wallTileGraph.Properties())
@@ -195,6 +196,7 @@ namespace Converter
                     // Each entry in "offsets" is one placed piece of this shape, so the group
                     // total is the sum of the offsets counts.
                     tileCount += tilesOffset.Count;
+                    shapeCount++;
                     // The first shape's "model" names the material. If it is missing, the cast
                     // gives null and the label falls back to the group key.
                     if (type == "") type = (string)tilesCount.GetValue("model");
@@ -370,7 +372,7 @@ namespace Converter
                     tileIndex++;
                     // Every ninth shape starts a new row 700 lower than row height alone. No extra
                     // row is added after the group's last shape.
-                    if (tileIndex % 9 == 0 && tileIndex != wallTileGraph.Count)
+                    if (tileIndex % 9 == 0 && tileIndex != shapeCount)
                     {
                         tempY -= maxTileHeight + 700;
                     }
