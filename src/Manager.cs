@@ -17,15 +17,13 @@ namespace Converter
     {
         public static bool convertFile(string inFile)
         {
-            Task task = new Task(() => {
+            Task<bool> task = new Task<bool>(() => {
                 
-                convertFileThread(inFile);
+                return convertFileThread(inFile);
             });
-            // RunSynchronously runs the task on the calling thread. IsCompleted is also true when
-            // the task faulted, so this returns true once the work has ended, whatever its
-            // outcome.
+            // RunSynchronously runs the task on the calling thread. A faulted task gives false.
             task.RunSynchronously();
-            return task.IsCompleted;
+            return task.Status == TaskStatus.RanToCompletion && task.Result;
         }
 
         public static bool convertFileThread(Object arg)
