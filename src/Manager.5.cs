@@ -156,7 +156,7 @@ namespace Converter
                             {
                                 Vector2 startPoint = new Vector2(points.Vertexes[j].Position.X * points.Normal.Z, points.Vertexes[j].Position.Y);
                                 // The arc is open, so the last vertex starts no segment.
-                                Vector2 endPoint = new Vector2(points.Vertexes[(j + 1) % points.Vertexes.Count].Position.X * points.Normal.Z, points.Vertexes[(j + 1) % points.Vertexes.Count].Position.Y);
+                                Vector2 endPoint = new Vector2(points.Vertexes[j + 1].Position.X * points.Normal.Z, points.Vertexes[j + 1].Position.Y);
                                 lines.Add(new Line(startPoint, endPoint));
                             }
                             continue;
@@ -190,7 +190,7 @@ namespace Converter
                             for (var j = 0; j < points.Vertexes.Count - 1; j++)
                             {
                                 Vector2 startPoint = new Vector2(points.Vertexes[j].Position.X * points.Normal.Z, points.Vertexes[j].Position.Y);
-                                Vector2 endPoint = new Vector2(points.Vertexes[(j + 1) % points.Vertexes.Count].Position.X * points.Normal.Z, points.Vertexes[(j + 1) % points.Vertexes.Count].Position.Y);
+                                Vector2 endPoint = new Vector2(points.Vertexes[j + 1].Position.X * points.Normal.Z, points.Vertexes[j + 1].Position.Y);
                                 lines.Add(new Line(startPoint, endPoint));
                             }
                             continue;
@@ -224,7 +224,7 @@ namespace Converter
                     for (var j = 0; j < points.Vertexes.Count - 1; j++)
                     {
                         Vector2 startPoint = new Vector2(points.Vertexes[j].Position.X * points.Normal.Z, points.Vertexes[j].Position.Y);
-                        Vector2 endPoint = new Vector2(points.Vertexes[(j + 1) % points.Vertexes.Count].Position.X * points.Normal.Z, points.Vertexes[(j + 1) % points.Vertexes.Count].Position.Y);
+                        Vector2 endPoint = new Vector2(points.Vertexes[j + 1].Position.X * points.Normal.Z, points.Vertexes[j + 1].Position.Y);
                         lines.Add(new Line(startPoint, endPoint));
                     }
                 }
