@@ -200,15 +200,15 @@ namespace Converter
                     // The first shape's "model" names the material. If it is missing, the cast
                     // gives null and the label falls back to the group key.
                     if (type == "") type = (string)tilesCount.GetValue("model");
-                    List<double> tilesCountourX = new List<double>();
+                    List<double> tilesCountourY = new List<double>();
                     for (int i = 0; i < tilesCountour.Count; i++)
                     {
-                        tilesCountourX.Add(-(double)((JObject)tilesCountour[i])["y"] * tileScale * 100);
+                        tilesCountourY.Add(-(double)((JObject)tilesCountour[i])["y"] * tileScale * 100);
                     }
                     // The row height is the largest y-span, the drawn height, among the kept
                     // shapes. The same value spaces every row of this group.
-                    maxTileHeight = maxTileHeight < tilesCountourX.Max() - tilesCountourX.Min()
-                        ? tilesCountourX.Max() - tilesCountourX.Min()
+                    maxTileHeight = maxTileHeight < tilesCountourY.Max() - tilesCountourY.Min()
+                        ? tilesCountourY.Max() - tilesCountourY.Min()
                         : maxTileHeight;
                 }
                 // When the cursor is more than 7000 below startY, a new sheet is started to the
