@@ -1,4 +1,3 @@
-using Converter;
 using netDxf;
 using netDxf.Blocks;
 using netDxf.Entities;
@@ -63,40 +62,23 @@ namespace Converter
             LengthPrecision = 0,
         };
 
-        static string window = Path.Combine(Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName),
-            "resources", "window.dxf");
-        static string bayWindow = Path.Combine(Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName),
-            "resources", "bay_window.dxf");
-        static string door = Path.Combine(Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName),
-            "resources", "door.dxf");
-        static string sofa = Path.Combine(Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName),
-            "resources", "sofa.dxf");
-        static string cabinet = Path.Combine(Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName),
-            "resources", "cabinet.dxf");
-        static string cabinetMiddle = Path.Combine(Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName),
-            "resources", "cabinet_middle.dxf");
-        static string table = Path.Combine(Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName),
-            "resources", "table.dxf");
-        static string windowFront = Path.Combine(Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName),
-            "resources", "window_front.dxf");
-        static string doorFront = Path.Combine(Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName),
-            "resources", "door_front.dxf");
-        static string sofaFront = Path.Combine(Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName),
-            "resources", "sofa_front.dxf");
-        static string cabinetFront = Path.Combine(Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName),
-            "resources", "cabinet_front.dxf");
-        static string cabinetMiddleFront = Path.Combine(Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName),
-            "resources", "cabinet_middle_front.dxf");
-        static string tableFront = Path.Combine(Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName),
-            "resources", "table_front.dxf");
-        static string wholePaper = Path.Combine(Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName),
-            "resources", "whole_paper.dxf");
-        static string tilePaper = Path.Combine(Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName),
-            "resources", "tile_paper1.dxf");
-        static string tilePaperSingle = Path.Combine(Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName),
-            "resources", "tile_paper2.dxf");
-        static string direction = Path.Combine(Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName),
-            "resources", "direction.dxf");
+        static string window = Path.Combine(ContentPath, "resources", "window.dxf");
+        static string bayWindow = Path.Combine(ContentPath, "resources", "bay_window.dxf");
+        static string door = Path.Combine(ContentPath, "resources", "door.dxf");
+        static string sofa = Path.Combine(ContentPath, "resources", "sofa.dxf");
+        static string cabinet = Path.Combine(ContentPath, "resources", "cabinet.dxf");
+        static string cabinetMiddle = Path.Combine(ContentPath, "resources", "cabinet_middle.dxf");
+        static string table = Path.Combine(ContentPath, "resources", "table.dxf");
+        static string windowFront = Path.Combine(ContentPath, "resources", "window_front.dxf");
+        static string doorFront = Path.Combine(ContentPath, "resources", "door_front.dxf");
+        static string sofaFront = Path.Combine(ContentPath, "resources", "sofa_front.dxf");
+        static string cabinetFront = Path.Combine(ContentPath, "resources", "cabinet_front.dxf");
+        static string cabinetMiddleFront = Path.Combine(ContentPath, "resources", "cabinet_middle_front.dxf");
+        static string tableFront = Path.Combine(ContentPath, "resources", "table_front.dxf");
+        static string wholePaper = Path.Combine(ContentPath, "resources", "whole_paper.dxf");
+        static string tilePaper = Path.Combine(ContentPath, "resources", "tile_paper1.dxf");
+        static string tilePaperSingle = Path.Combine(ContentPath, "resources", "tile_paper2.dxf");
+        static string direction = Path.Combine(ContentPath, "resources", "direction.dxf");
 
         /// <summary>
         /// 物模图纸块
@@ -142,13 +124,12 @@ namespace Converter
             tempY = startY - 500;
 
             //绘制墙砖底板
-            tileInsert = tileInsert = getInsert(tilePaperSingle);
+            tileInsert = getInsert(tilePaperSingle);
             tileInsert.Position = new Vector3(startX, startY, 0);
             tileInsert.Scale = new Vector3(26, 26, 26);
             dxf.AddEntity(tileInsert);
             //绘制房间墙面切割
             wholeWallTileGraph = new Block(roomName + "所有墙面瓷砖");
-            mtext = null;
             mtext = new MText();
             mtext.Write(roomName + "墙面瓷砖切割统计");
             mtext.Position = new Vector3(startX - 1200, tempY, 0);
@@ -170,11 +151,10 @@ namespace Converter
                 type = "";
                 foreach (var tiles in wallTileGraph.Properties())
                 {
-                    JObject tilesCount = (JObject)wallTileGraph.GetValue(tiles.Name);
-                    JArray tilesOffset = (JArray)tilesCount.GetValue("offsets");
-                    JArray tilesCountour = (JArray)tilesCount.GetValue("contour");
+                    JObject tileShape = (JObject)wallTileGraph.GetValue(tiles.Name);
+                    JArray tilesOffset = (JArray)tileShape.GetValue("offsets");
+                    JArray tilesCountour = (JArray)tileShape.GetValue("contour");
                     //判断是否是异形瓷砖
-                    double tileArea = 0;
                     JArray tilesCountourJudge = new JArray();
                     for (int i = 0; i < tilesCountour.Count; i++)
                     {
@@ -185,7 +165,6 @@ namespace Converter
                         double y1 = -(double)((JObject)tilesCountour[i])["x"] * tileScale * 100;
                         double x2 = -(double)((JObject)tilesCountour[(i + 1) % tilesCountour.Count])["y"] * tileScale * 100;
                         double y2 = -(double)((JObject)tilesCountour[(i + 1) % tilesCountour.Count])["x"] * tileScale * 100;
-                        tileArea += (x1 * y2 - x2 * y1) / 2;
                         // Edges of length 15 or less are ignored here. A shape with fewer than
                         // three longer edges is treated as a sliver and skipped in both passes, so
                         // the count and the drawing stay in step.
@@ -199,7 +178,7 @@ namespace Converter
                     shapeCount++;
                     // The first shape's "model" names the material. If it is missing, the cast
                     // gives null and the label falls back to the group key.
-                    if (type == "") type = (string)tilesCount.GetValue("model");
+                    if (type == "") type = (string)tileShape.GetValue("model");
                     List<double> tilesCountourY = new List<double>();
                     for (int i = 0; i < tilesCountour.Count; i++)
                     {
@@ -243,10 +222,9 @@ namespace Converter
                 int tileIndex = 0;
                 foreach (var tiles in wallTileGraph.Properties())
                 {
-                    JObject tilesCount = (JObject)wallTileGraph.GetValue(tiles.Name);
-                    JArray tilesCountour = (JArray)tilesCount.GetValue("contour");
+                    JObject tileShape = (JObject)wallTileGraph.GetValue(tiles.Name);
+                    JArray tilesCountour = (JArray)tileShape.GetValue("contour");
                     //再次判断是否是异形瓷砖
-                    double tileArea = 0;
                     JArray tilesCountourJudge = new JArray();
                     for (int i = 0; i < tilesCountour.Count; i++)
                     {
@@ -254,7 +232,6 @@ namespace Converter
                         double y1 = -(double)((JObject)tilesCountour[i])["x"] * tileScale * 100;
                         double x2 = -(double)((JObject)tilesCountour[(i + 1) % tilesCountour.Count])["y"] * tileScale * 100;
                         double y2 = -(double)((JObject)tilesCountour[(i + 1) % tilesCountour.Count])["x"] * tileScale * 100;
-                        tileArea += (x1 * y2 - x2 * y1) / 2;
                         if (Math.Sqrt((x2 - x1) * (x2 - x1) + (y2 - y1) * (y2 - y1)) <= 15) continue;
                         tilesCountourJudge.Add(tilesCountour[i]);
                     }
@@ -283,7 +260,7 @@ namespace Converter
                     // There are nine shapes per row, spaced 1500 apart. For example, tileIndex 10
                     // gives column 1, at startX - 6000 + 1500.
                     startTileX = startX - 6000 + tileIndex % 9 * 1500;
-                    JArray tilesOffset = (JArray)tilesCount.GetValue("offsets");
+                    JArray tilesOffset = (JArray)tileShape.GetValue("offsets");
                     // The block name joins the group key and the shape key. The blocks dictionary
                     // uses this name as its key, and Add throws on a duplicate.
                     Block tileBlock = new Block(item.Name + tiles.Name);
@@ -318,10 +295,10 @@ namespace Converter
                     {
                         if (lineList[i].length > 20)
                         {
-                            LinearDimension lines = new LinearDimension(lineList[i].line, 200, lineList[i].rotation,
+                            LinearDimension dimension = new LinearDimension(lineList[i].line, 200, lineList[i].rotation,
                                 tileDimStyle);
-                            lines.Layer = dimLayer;
-                            tileBlock.Entities.Add(lines);
+                            dimension.Layer = dimLayer;
+                            tileBlock.Entities.Add(dimension);
                             i++;
                             continue;
                         }
@@ -346,9 +323,9 @@ namespace Converter
                             i++;
                             continue;
                         }
-                        RadialDimension points = new RadialDimension(poi, new Vector2(lineList[i].line.StartPoint.X, lineList[i].line.StartPoint.Y), 200, arcTileDimStyle);
-                        points.Layer = dimLayer;
-                        tileBlock.Entities.Add(points);
+                        RadialDimension radialDimension = new RadialDimension(poi, new Vector2(lineList[i].line.StartPoint.X, lineList[i].line.StartPoint.Y), 200, arcTileDimStyle);
+                        radialDimension.Layer = dimLayer;
+                        tileBlock.Entities.Add(radialDimension);
                         i++;
                     }
                     //序号、轮廓
