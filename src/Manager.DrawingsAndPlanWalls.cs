@@ -34,13 +34,13 @@ namespace Converter
 
                 // This throws if the drawing has no block references. The catch below turns that
                 // into the empty-string result.
-                Insert i = doc.Inserts[0];
+                Insert insert = doc.Inserts[0];
 
-                Block block = new Block(i.Block.Name);
+                Block block = new Block(insert.Block.Name);
 
                 // This first pass copies every entity except Wipeouts. Because of the two passes,
                 // all the converted outlines end up after the other entities in the new block.
-                foreach (var child in i.Block.Entities)
+                foreach (var child in insert.Block.Entities)
                 {
                     // The layer is set on the source entity before it is cloned, so the clone
                     // carries it too. Wipeouts are also reassigned here, even though they are only
@@ -50,7 +50,7 @@ namespace Converter
                         block.Entities.Add((EntityObject)child.Clone());
                     }
                 }
-                foreach (var child in i.Block.Entities)
+                foreach (var child in insert.Block.Entities)
                 {
                     if (child.GetType() == typeof(Wipeout))
                     {
@@ -69,10 +69,10 @@ namespace Converter
 
                 // The new document holds only this one reference, so everything else in the loaded
                 // file is dropped when it is saved over the original.
-                Insert aspen = new Insert(block);
+                Insert newInsert = new Insert(block);
 
                 DxfDocument newDoc = new DxfDocument(DxfVersion.AutoCad2010);
-                newDoc.AddEntity(aspen);
+                newDoc.AddEntity(newInsert);
 
                 // save the DXF document to a file
                 newDoc.Save(file);
@@ -106,7 +106,6 @@ namespace Converter
                 DxfDocument newDoc = new DxfDocument();
 
                 JObject parquetObject = new JObject();
-                JArray outLinesArbay = new JArray();
 
                 List<Line> lines = new List<Line>();
 
@@ -358,27 +357,27 @@ namespace Converter
             foreach (JArray outline in outLines)
             {
                 int n = outline.Count;
-                List<Line> sommeLignes = new List<Line>();
+                List<Line> outlineLines = new List<Line>();
                 for (int i = 0; i < n; ++i)
                 {
-                    int I = i - 1;
-                    if (I < 0) I = n - 1;
-                    Vector2 debut = new Vector2(-(double)outline[I]["y"] * 100, -(double)outline[I]["x"] * 100);
-                    Vector2 fin = new Vector2(-(double)outline[i]["y"] * 100, -(double)outline[i]["x"] * 100);
+                    int previous = i - 1;
+                    if (previous < 0) previous = n - 1;
+                    Vector2 start = new Vector2(-(double)outline[previous]["y"] * 100, -(double)outline[previous]["x"] * 100);
+                    Vector2 end = new Vector2(-(double)outline[i]["y"] * 100, -(double)outline[i]["x"] * 100);
                     // The map is keyed in both directions, so a segment already drawn either way,
                     // by any of these methods, is not added again.
-                    if (!vectorLineMap.ContainsKey(debut.X + "" + debut.Y + "" + fin.X + "" + fin.Y) && !vectorLineMap.ContainsKey(fin.X + "" + fin.Y + "" + debut.X + "" + debut.Y))
+                    if (!vectorLineMap.ContainsKey(start.X + "" + start.Y + "" + end.X + "" + end.Y) && !vectorLineMap.ContainsKey(end.X + "" + end.Y + "" + start.X + "" + start.Y))
                     {
-                        Line segment = new Line(debut, fin);
+                        Line segment = new Line(start, end);
                         block.Entities.Add(segment);
-                        sommeLignes.Add((Line)((Line)segment).Clone());
-                        vectorLineMap[debut.X + "" + debut.Y + "" + fin.X + "" + fin.Y] = segment;
-                        vectorLineMap[fin.X + "" + fin.Y + "" + debut.X + "" + debut.Y] = segment;
+                        outlineLines.Add((Line)segment.Clone());
+                        vectorLineMap[start.X + "" + start.Y + "" + end.X + "" + end.Y] = segment;
+                        vectorLineMap[end.X + "" + end.Y + "" + start.X + "" + start.Y] = segment;
                     }
                 }
                 // One list of clones is appended per outline, even when every one of its segments
                 // was a duplicate and the list is empty.
-                lines.Add(sommeLignes);
+                lines.Add(outlineLines);
             }
         }
         /// <summary>
@@ -390,24 +389,23 @@ namespace Converter
             int n = middleWalls.Count;
             for (int i = 0; i < n; ++i)
             {
-                int I = i - 1;
-                if (I < 0) I = n - 1;
-                Vector2 debut = new Vector2(-(double)middleWalls[I]["y"] * 100, -(double)middleWalls[I]["x"] * 100);
-                Vector2 fin = new Vector2(-(double)middleWalls[i]["y"] * 100, -(double)middleWalls[i]["x"] * 100);
-                if (!vectorLineMap.ContainsKey(debut.X + "" + debut.Y + "" + fin.X + "" + fin.Y) && !vectorLineMap.ContainsKey(fin.X + "" + fin.Y + "" + debut.X + "" + debut.Y))
+                int previous = i - 1;
+                if (previous < 0) previous = n - 1;
+                Vector2 start = new Vector2(-(double)middleWalls[previous]["y"] * 100, -(double)middleWalls[previous]["x"] * 100);
+                Vector2 end = new Vector2(-(double)middleWalls[i]["y"] * 100, -(double)middleWalls[i]["x"] * 100);
+                if (!vectorLineMap.ContainsKey(start.X + "" + start.Y + "" + end.X + "" + end.Y) && !vectorLineMap.ContainsKey(end.X + "" + end.Y + "" + start.X + "" + start.Y))
                 {
-                    Line segment = new Line(debut, fin);
+                    Line segment = new Line(start, end);
                     segment.Layer = wallLayer;
-                    Line segment3 = segment;
-                    vectorLineMap[debut.X + "" + debut.Y + "" + fin.X + "" + fin.Y] = segment3;
-                    vectorLineMap[fin.X + "" + fin.Y + "" + debut.X + "" + debut.Y] = segment3;
-                    block.Entities.Add((EntityObject)segment3);
+                    vectorLineMap[start.X + "" + start.Y + "" + end.X + "" + end.Y] = segment;
+                    vectorLineMap[end.X + "" + end.Y + "" + start.X + "" + start.Y] = segment;
+                    block.Entities.Add(segment);
                     if(mode == "middle")
                     {
-                        double[] formulaLine = lineFormula(debut.X * 100, debut.Y * 100, fin.X * 100, fin.Y * 100);
+                        double[] formulaLine = lineFormula(start.X * 100, start.Y * 100, end.X * 100, end.Y * 100);
                         // The angle is in degrees in (-180, 180]. Opposite directions of the same
                         // wall give different keys.
-                        double ang = Math.Atan2((fin.Y - debut.Y), (fin.X - debut.X)) / Math.PI * 180;
+                        double ang = Math.Atan2((end.Y - start.Y), (end.X - start.X)) / Math.PI * 180;
                         // For each angle, only the formula with the larger element at index 3 is
                         // kept.
                         if (!rotationMap.ContainsKey(ang) || rotationMap[ang][3] < formulaLine[3])
@@ -415,7 +413,7 @@ namespace Converter
                             rotationMap[ang] = formulaLine;
                         }
                         lineMap[ang] = lineMap.ContainsKey(ang) ? lineMap[ang] : new List<Line>();
-                        lineMap[ang].Add(segment3);
+                        lineMap[ang].Add(segment);
                     }
                 }
             }
@@ -428,36 +426,35 @@ namespace Converter
         public static void drawInnerWallLine(Block block, JArray inWalls, Dictionary<string, Line> vectorLineMap, Dictionary<double, List<Line>> lineMap, Dictionary<double, double[]> rotationMap, List<List<Line>> linesExclude)
         {
             int n = inWalls.Count;
-            List<Line> extm = new List<Line>();
+            List<Line> innerLines = new List<Line>();
             for (int i = 0; i < n; ++i)
             {
-                int I = i - 1;
-                if (I < 0) I = n - 1;
-                Vector2 debut = new Vector2(-(double)inWalls[I]["y"] * 100, -(double)inWalls[I]["x"] * 100);
-                Vector2 fin = new Vector2(-(double)inWalls[i]["y"] * 100, -(double)inWalls[i]["x"] * 100);
-                if (!vectorLineMap.ContainsKey(debut.X + "" + debut.Y + "" + fin.X + "" + fin.Y) && !vectorLineMap.ContainsKey(fin.X + "" + fin.Y + "" + debut.X + "" + debut.Y))
+                int previous = i - 1;
+                if (previous < 0) previous = n - 1;
+                Vector2 start = new Vector2(-(double)inWalls[previous]["y"] * 100, -(double)inWalls[previous]["x"] * 100);
+                Vector2 end = new Vector2(-(double)inWalls[i]["y"] * 100, -(double)inWalls[i]["x"] * 100);
+                if (!vectorLineMap.ContainsKey(start.X + "" + start.Y + "" + end.X + "" + end.Y) && !vectorLineMap.ContainsKey(end.X + "" + end.Y + "" + start.X + "" + start.Y))
                 {
-                    Line segment2 = new Line(debut, fin);
-                    segment2.Layer = wallLayer;
-                    Line segment3 = segment2;
-                    block.Entities.Add((EntityObject)segment3);
-                    vectorLineMap[debut.X + "" + debut.Y + "" + fin.X + "" + fin.Y] = segment3;
-                    vectorLineMap[fin.X + "" + fin.Y + "" + debut.X + "" + debut.Y] = segment3;
-                    extm.Add((Line)((Line)segment3).Clone());
+                    Line segment = new Line(start, end);
+                    segment.Layer = wallLayer;
+                    block.Entities.Add(segment);
+                    vectorLineMap[start.X + "" + start.Y + "" + end.X + "" + end.Y] = segment;
+                    vectorLineMap[end.X + "" + end.Y + "" + start.X + "" + start.Y] = segment;
+                    innerLines.Add((Line)segment.Clone());
                     if (mode == "inner")
                     {
-                        double[] formulaLine = lineFormula(debut.X * 100, debut.Y * 100, fin.X * 100, fin.Y * 100);
-                        double ang = Math.Atan2((fin.Y - debut.Y), (fin.X - debut.X)) / Math.PI * 180;
+                        double[] formulaLine = lineFormula(start.X * 100, start.Y * 100, end.X * 100, end.Y * 100);
+                        double ang = Math.Atan2((end.Y - start.Y), (end.X - start.X)) / Math.PI * 180;
                         if (!rotationMap.ContainsKey(ang) || rotationMap[ang][3] < formulaLine[3])
                         {
                             rotationMap[ang] = formulaLine;
                         }
                         lineMap[ang] = lineMap.ContainsKey(ang) ? lineMap[ang] : new List<Line>();
-                        lineMap[ang].Add(segment3);
+                        lineMap[ang].Add(segment);
                     }
                 }
             }
-            linesExclude.Add(extm);
+            linesExclude.Add(innerLines);
         }
 
     }
