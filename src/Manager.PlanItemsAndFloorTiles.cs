@@ -120,9 +120,9 @@ namespace Converter
 
                 // Clones again, because line1–line4 are already owned by the block. linesExclude
                 // is read later as hatch boundaries.
-                List<Line> line = new List<Line> {
+                List<Line> outline = new List<Line> {
                     (Line)line1.Clone(), (Line)line2.Clone(), (Line)line3.Clone(), (Line)line4.Clone()};
-                linesExclude.Add(line);
+                linesExclude.Add(outline);
             }
             else if ((string)furn.GetValue("furnSet") == "door")
             {
@@ -145,9 +145,9 @@ namespace Converter
                 insert.Scale = new Vector3(0.03937 * diffX / doorTopSize, 0.03937 * diffX / doorTopSize, 1);
                 block.Entities.Add(insert);
 
-                List<Line> line = new List<Line> {
+                List<Line> outline = new List<Line> {
                     (Line)line1.Clone(), (Line)line2.Clone(), (Line)line3.Clone(), (Line)line4.Clone()};
-                linesExclude.Add(line);
+                linesExclude.Add(outline);
             }
             else if ((string)furn.GetValue("furnSet") == "sofa")
             {
@@ -279,8 +279,6 @@ namespace Converter
             {
                 foreach (Line line in lineMap[key])
                 {
-                    double[] bx = lineFormula(line.StartPoint.X, line.StartPoint.Y, line.EndPoint.X, line.EndPoint.Y);
-
                     LinearDimension dim = new LinearDimension(line, -baseOffset, key, dimStyle);
                     dim.Layer = dimLayer;
                     block.Entities.Add(dim);
@@ -322,8 +320,7 @@ namespace Converter
             insert.Scale = new Vector3(26, 26, 26);
             dxf.AddEntity(insert);
 
-            MText titleText = null;
-            titleText = new MText();
+            MText titleText = new MText();
             titleText.Write(roomName + "地面瓷砖切割统计");
             titleText.Position = new Vector3(startX - 1200, yy, 0);
             titleText.Height = 300;
@@ -343,18 +340,17 @@ namespace Converter
                     continue;
                 }
 
-                // key is the total piece count for the material, from the summed "offsets"
-                // entries. tmpKey is the widest tile extent in X and sets the row height. tmpModel
-                // is the first non-empty model name.
-                int key = 0;
+                // tileCount is the total piece count for the material, from the summed "offsets"
+                // entries. maxTileHeight is the widest tile extent in X and sets the row height.
+                // model is the first non-empty model name.
+                int tileCount = 0;
                 int drawnCount = 0;
-                double tmpKey = 0;
-                string tmpModel = "";
+                double maxTileHeight = 0;
+                string model = "";
                 foreach (JProperty tile in tileJson.Properties())
                 {
                     JObject eachTileJson = (JObject)tileJson.GetValue(tile.Name);
                     JArray tileCountour = (JArray)eachTileJson.GetValue("contour");
-                    double area = 0;
                     JArray tileCountours = new JArray();
                     for (int k = 0; k < tileCountour.Count; k++)
                     {
@@ -362,9 +358,6 @@ namespace Converter
                         double x1 = -(double)((JObject)tileCountour[k])["x"] * tileScale * 100;
                         double y2 = -(double)((JObject)tileCountour[(k + 1) % tileCountour.Count])["y"] * tileScale * 100;
                         double x2 = -(double)((JObject)tileCountour[(k + 1) % tileCountour.Count])["x"] * tileScale * 100;
-                        // The shoelace term sums to the signed polygon area. Edge order sets the
-                        // sign.
-                        area = area + (y1 * x2 - x1 * y2) / 2;
 
                         // Only edges longer than 15 units are counted. A tile needs more than two
                         // of them, so slivers made only of short arc segments are left off the
@@ -381,7 +374,7 @@ namespace Converter
                     if (tileCountours.Count > 2)
                     {
                         JArray tileOffset = (JArray)eachTileJson.GetValue("offsets");
-                        key = key + tileOffset.Count;
+                        tileCount = tileCount + tileOffset.Count;
                         drawnCount++;
 
                         List<double> allX = new List<double>();
@@ -389,13 +382,13 @@ namespace Converter
                         {
                             allX.Add(-(double)((JObject)tileCountour[k])["x"] * tileScale * 100);
                         }
-                        if (tmpKey == 0 || tmpKey < (allX.Max() - allX.Min()))
+                        if (maxTileHeight == 0 || maxTileHeight < (allX.Max() - allX.Min()))
                         {
-                            tmpKey = (allX.Max() - allX.Min());
+                            maxTileHeight = (allX.Max() - allX.Min());
                         }
-                        if (tmpModel == "")
+                        if (model == "")
                         {
-                            tmpModel = (string)eachTileJson.GetValue("model");
+                            model = (string)eachTileJson.GetValue("model");
                         }
                     }
                 }
@@ -425,20 +418,19 @@ namespace Converter
 
                 titleText = new MText();
                 // The model name is used when it is present. Otherwise the material key is shown.
-                titleText.Write("材料:" + ((tmpModel != null && !tmpModel.Equals("")) ? tmpModel : floorTile.Name) + " " + key + "片");
+                titleText.Write("材料:" + ((model != null && !model.Equals("")) ? model : floorTile.Name) + " " + tileCount + "片");
                 titleText.Position = new Vector3(xx1, yy, 0);
                 titleText.Height = 200;
                 dxf.AddEntity(titleText);
 
                 // The tallest tile sets the row pitch, so tiles in a row never overlap vertically.
-                yy = yy - tmpKey - 500;
+                yy = yy - maxTileHeight - 500;
 
                 int j = 0;
                 foreach (JProperty tile in tileJson.Properties())
                 {
                     JObject eachTileJson = (JObject)tileJson.GetValue(tile.Name);
                     JArray tileCountour = (JArray)eachTileJson.GetValue("contour");
-                    double area = 0;
                     JArray tileCountours = new JArray();
                     for (int k = 0; k < tileCountour.Count; k++)
                     {
@@ -446,7 +438,6 @@ namespace Converter
                         double x1 = -(double)((JObject)tileCountour[k])["x"] * tileScale * 100;
                         double y2 = -(double)((JObject)tileCountour[(k + 1) % tileCountour.Count])["y"] * tileScale * 100;
                         double x2 = -(double)((JObject)tileCountour[(k + 1) % tileCountour.Count])["x"] * tileScale * 100;
-                        area = area + (y1 * x2 - x1 * y2) / 2;
 
                         if (Math.Sqrt((y2 - y1) * (y2 - y1) + (x2 - x1) * (x2 - x1)) > 15)
                         {
@@ -543,9 +534,9 @@ namespace Converter
                                 Vector2 intersection3 = lines[(lines.Count - 1 + k) % lines.Count].getNormalIntersection(lines[k]);
                                 if (Math.Abs(intersection3.X - intersection1.X) < 0.01 && Math.Abs(intersection3.Y - intersection1.Y) < 0.01)
                                 {
-                                    RadialDimension arc = new RadialDimension(intersection3, new Vector2(lines[k].line.StartPoint.X, lines[k].line.StartPoint.Y), 200, arcTileDimStyle);
-                                    arc.Layer = dimLayer;
-                                    block.Entities.Add(arc);
+                                    RadialDimension radialDimension = new RadialDimension(intersection3, new Vector2(lines[k].line.StartPoint.X, lines[k].line.StartPoint.Y), 200, arcTileDimStyle);
+                                    radialDimension.Layer = dimLayer;
+                                    block.Entities.Add(radialDimension);
                                 } else
                                 {
                                     continue;
@@ -567,7 +558,7 @@ namespace Converter
                         titleText.Write(tile.Name + "号 " + tileOffset.Count + "片");
                         // The label is placed under the tile, half the row height below its
                         // centre.
-                        titleText.Position = new Vector3(xx1 - 300, yy - tmpKey / 2 - 200, 0);
+                        titleText.Position = new Vector3(xx1 - 300, yy - maxTileHeight / 2 - 200, 0);
                         titleText.Height = 100;
                         dxf.AddEntity(titleText);
 
@@ -580,7 +571,7 @@ namespace Converter
                         // next material.
                         if (j % 9 == 0 && j != drawnCount)
                         {
-                            yy = yy - tmpKey - 700;
+                            yy = yy - maxTileHeight - 700;
                         }
                     }
 

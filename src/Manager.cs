@@ -40,7 +40,7 @@ namespace Converter
                 AppLog.Debug("转文件：" + file);
                 if (Path.GetExtension(file).ToUpper() == ".JS")
                 {
-                    string tmp = convertJsToDwg(file);
+                    convertJsToDwg(file);
                 }
                 else if (Path.GetExtension(file).ToUpper() == ".DWG")
                 {
@@ -118,8 +118,6 @@ namespace Converter
 
 
             Block wallBlock = new Block("房间整体布置");
-
-            String sMode = (String)sketchObject.GetValue("mode");
 
             JArray outJa = (JArray)sketchObject.GetValue("outLines");
 
@@ -216,8 +214,6 @@ namespace Converter
 
         private static void exportTileData(string file, JObject sketchObject, ref DxfDocument dxf)
         {
-            String sMode = (String)sketchObject.GetValue("mode");
-
             JArray inJa = (JArray)sketchObject.GetValue("inRoomData");
             int roomIndex = 0;
             double lastX = 0;
