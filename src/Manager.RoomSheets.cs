@@ -131,7 +131,6 @@ namespace Converter
                 drawFloorTile(dxf, blockDic, roomTile, tileScale, ref xOffset, ref yOffset, index, title);
 
 
-                int emptyIndex = 0;
                 foreach (JProperty curve in roomTile.Properties())
                 {
                     // rawWall is not a curve group and has a different shape, so it must not go
@@ -166,17 +165,12 @@ namespace Converter
                                     List<double> X = new List<double>();
                                     List<double> Y = new List<double>();
                                     LwPolyline rectangle = new LwPolyline();
-                                    List<Line> lines = new List<Line>();
                                     for (int i = 0; i < polyPoints.Count; i++)
                                     {
                                         JObject point = (JObject)polyPoints[i];
                                         X.Add(-(double)point["y"] * 100 * tileScale);
                                         Y.Add(-(double)point["x"] * 100 * tileScale);
                                         rectangle.Vertexes.Add(new LwPolylineVertex(-(double)point["y"] * 100 * tileScale, -(double)point["x"] * 100 * tileScale));
-                                        lines.Add(new Line(
-                                             new Vector2(-(double)point["y"] * 100 * tileScale, -(double)point["x"] * 100 * tileScale),
-                                             new Vector2(-(double)polyPoints[(i + 1) % polyPoints.Count]["y"] * 100 * tileScale, -(double)polyPoints[(i + 1) % polyPoints.Count]["x"] * 100 * tileScale)
-                                             ));
                                     }
                                     rectangle.IsClosed = true;
                                     rectangle.Color = AciColor.Green;
@@ -188,7 +182,6 @@ namespace Converter
                                     int size = (int)(Y.Max() - Y.Min()) / 10 > 10 ? (int)(Y.Max() - Y.Min()) / 10 : 10;
 
                                     Text text = new Text();
-                                    emptyIndex++;
                                     text.Value = line.Name;
                                     // Shifts the text left by half its estimated width so it sits
                                     // roughly centred on the vertex average.
@@ -256,8 +249,8 @@ namespace Converter
                                         var template = (LwPolyline)greenBlock.Entities[0];//模板块
                                         // The timestamp and the piece offsets are appended so that
                                         // every rotated copy gets its own block name.
-                                        Block temple1 = new Block("房间" + index + greenBlock.Name + DateTime.Now.ToString("yyyyMMddHHmmssfff") + ((string)pos["y"]) + ((string)pos["x"]));
-                                        Block temple2 = new Block("房间" + index + greenBlock.Name + "带名字" + DateTime.Now.ToString("yyyyMMddHHmmssfff") + ((string)pos["y"]) + ((string)pos["x"]));
+                                        Block pieceBlock = new Block("房间" + index + greenBlock.Name + DateTime.Now.ToString("yyyyMMddHHmmssfff") + ((string)pos["y"]) + ((string)pos["x"]));
+                                        Block pieceWithNameBlock = new Block("房间" + index + greenBlock.Name + "带名字" + DateTime.Now.ToString("yyyyMMddHHmmssfff") + ((string)pos["y"]) + ((string)pos["x"]));
                                         
                                         //旋转中心
                                         double rotationX = -(double)((JObject)((JObject)pos.GetValue("rotation")).GetValue("center")).GetValue("y") * 100 * tileScale;
@@ -294,19 +287,18 @@ namespace Converter
                                         var size = (int)(pieceY.Max() - pieceY.Min()) / 10 > 10 ? (int)(pieceY.Max() - pieceY.Min()) / 10 : 10;
                                         polyline.IsClosed = true;
                                         polyline.Color = AciColor.LightGray;
-                                        temple1.Entities.Add(polyline);
-                                        temple2.Entities.Add((LwPolyline)polyline.Clone());
+                                        pieceBlock.Entities.Add(polyline);
+                                        pieceWithNameBlock.Entities.Add((LwPolyline)polyline.Clone());
                                         MText text = new MText();
-                                        emptyIndex++;
                                         text.Value = line.Name;
                                         text.Position = new Vector3(pieceX.Sum() / pieceX.Count - text.Value.Length * 0.5 * size, pieceY.Sum() / pieceY.Count, 0);
                                         text.Height = size;
-                                        temple2.Entities.Add(text);
+                                        pieceWithNameBlock.Entities.Add(text);
 
-                                        Insert green = new Insert(temple1);
+                                        Insert green = new Insert(pieceBlock);
                                         floorBlock.Entities.Add(green);
 
-                                        Insert greenWithName = new Insert(temple2);
+                                        Insert greenWithName = new Insert(pieceWithNameBlock);
                                         floorNameBlock.Entities.Add(greenWithName);
 
                                         // Rotated callouts use the already transformed vertex
@@ -320,15 +312,11 @@ namespace Converter
                                             obj.Add("x", pieceX.Sum() / pieceX.Count);
                                             obj.Add("y", pieceY.Sum() / pieceY.Count);
                                             obj.Add("isBorder", false);
-                                            // length2 and width2 are computed but only length and
-                                            // width are stored; no rectangle check is made on this
-                                            // path.
+                                            // No rectangle check is made on this path.
                                             if (template.Vertexes.Count == 4)
                                             {
                                                 var length = new LineFormula(template.Vertexes[0].Position.X, template.Vertexes[0].Position.Y, template.Vertexes[1].Position.X, template.Vertexes[1].Position.Y).length;
                                                 var width = new LineFormula(template.Vertexes[1].Position.X, template.Vertexes[1].Position.Y, template.Vertexes[2].Position.X, template.Vertexes[2].Position.Y).length;
-                                                var length2 = new LineFormula(template.Vertexes[2].Position.X, template.Vertexes[2].Position.Y, template.Vertexes[3].Position.X, template.Vertexes[3].Position.Y).length;
-                                                var width2 = new LineFormula(template.Vertexes[3].Position.X, template.Vertexes[3].Position.Y, template.Vertexes[0].Position.X, template.Vertexes[0].Position.Y).length;
                                                 obj.Add("length", length);
                                                 obj.Add("width", width);
                                             }
@@ -344,7 +332,7 @@ namespace Converter
                                         // piece offset; the named variant gets the same position.
                                         green.Position = new Vector3(-(double)pos["y"] * 100 * tileScale, -(double)pos["x"] * 100 * tileScale, 0);
                                         floorBlock.Entities.Add(green);
-                                        Block templete = new Block("房间" + index + greenBlock.Name + "带名字" + DateTime.Now.ToString("yyyyMMddHHmmssfff")+ ((string)pos["y"]) + ((string)pos["x"]));
+                                        Block pieceWithNameBlock = new Block("房间" + index + greenBlock.Name + "带名字" + DateTime.Now.ToString("yyyyMMddHHmmssfff")+ ((string)pos["y"]) + ((string)pos["x"]));
                                         LwPolyline outline=null;
                                         // outline ends as the last LwPolyline in blankBlock, and
                                         // that polyline supplies the callout size.
@@ -353,17 +341,16 @@ namespace Converter
                                             if(el.GetType()== typeof(LwPolyline)){
                                                 outline = (LwPolyline)el;
                                             }
-                                            templete.Entities.Add((EntityObject)el.Clone());
+                                            pieceWithNameBlock.Entities.Add((EntityObject)el.Clone());
                                         }
 
                                         var size = (int)(Y.Max() - Y.Min()) / 10 > 10 ? (int)(Y.Max() - Y.Min()) / 10 : 10;
                                         MText text = new MText();
-                                        emptyIndex++;
                                         text.Value = line.Name;
                                         text.Position = new Vector3(X.Sum() / X.Count - text.Value.Length * 0.5 * size, Y.Sum() / Y.Count, 0);
                                         text.Height = size;
-                                        templete.Entities.Add(text);
-                                        Insert greenWithName = new Insert(templete);
+                                        pieceWithNameBlock.Entities.Add(text);
+                                        Insert greenWithName = new Insert(pieceWithNameBlock);
                                         greenWithName.Position = new Vector3(-(double)pos["y"] * 100 * tileScale, -(double)pos["x"] * 100 * tileScale, 0);
                                         floorNameBlock.Entities.Add(greenWithName);
                                         if (haveName && line.Name.EndsWith("E"))
@@ -380,8 +367,6 @@ namespace Converter
                                             {
                                                 var length = new LineFormula(outline.Vertexes[0].Position.X, outline.Vertexes[0].Position.Y, outline.Vertexes[1].Position.X, outline.Vertexes[1].Position.Y).length;
                                                 var width = new LineFormula(outline.Vertexes[1].Position.X, outline.Vertexes[1].Position.Y, outline.Vertexes[2].Position.X, outline.Vertexes[2].Position.Y).length;
-                                                var length2 = new LineFormula(outline.Vertexes[2].Position.X, outline.Vertexes[2].Position.Y, outline.Vertexes[3].Position.X, outline.Vertexes[3].Position.Y).length;
-                                                var width2 = new LineFormula(outline.Vertexes[3].Position.X, outline.Vertexes[3].Position.Y, outline.Vertexes[0].Position.X, outline.Vertexes[0].Position.Y).length;
                                                 obj.Add("length", length);
                                                 obj.Add("width", width);
                                             }
@@ -752,7 +737,6 @@ namespace Converter
                                     List<double> X = new List<double>();
                                     List<double> Y = new List<double>();
                                     LwPolyline rectangle = new LwPolyline();
-                                    List<Line> lines = new List<Line>();
                                     for (int i = 0; i < polyPoints.Count; i++)
                                     {
                                         //点
@@ -762,10 +746,6 @@ namespace Converter
                                         X.Add((double)point["x"] * 100 * tileScale);
                                         Y.Add(-(double)point["y"] * 100 * tileScale);
                                         rectangle.Vertexes.Add(new LwPolylineVertex((double)point["x"] * 100 * tileScale, -(double)point["y"] * 100 * tileScale));
-                                        lines.Add(new Line(
-                                             new Vector2(-(double)point["y"] * 100 * tileScale, -(double)point["x"] * 100 * tileScale),
-                                             new Vector2(-(double)polyPoints[(i + 1) % polyPoints.Count]["y"] * 100 * tileScale, -(double)polyPoints[(i + 1) % polyPoints.Count]["x"] * 100 * tileScale)
-                                             ));
                                     }
                                     rectangle.IsClosed = true;
                                     rectangle.Color = AciColor.LightGray;
@@ -835,8 +815,8 @@ namespace Converter
                                     if (pos.TryGetValue("rotation", out jt))
                                     {
                                         var template = (LwPolyline)greenBlock.Entities[0];//模板块
-                                        Block temple1 = new Block("房间" + index + greenBlock.Name + DateTime.Now.ToString("yyyyMMddHHmmssfff") + (string)pos["y"] + (string)pos["x"]);
-                                        Block temple2 = new Block("房间" + index + greenBlock.Name + "带名字" + DateTime.Now.ToString("yyyyMMddHHmmssfff") + (string)pos["y"] + (string)pos["x"]);
+                                        Block pieceBlock = new Block("房间" + index + greenBlock.Name + DateTime.Now.ToString("yyyyMMddHHmmssfff") + (string)pos["y"] + (string)pos["x"]);
+                                        Block pieceWithNameBlock = new Block("房间" + index + greenBlock.Name + "带名字" + DateTime.Now.ToString("yyyyMMddHHmmssfff") + (string)pos["y"] + (string)pos["x"]);
 
                                         //旋转中心
                                         double rotationX = (double)((JObject)((JObject)pos.GetValue("rotation")).GetValue("center")).GetValue("x") * 100 * tileScale;
@@ -861,18 +841,18 @@ namespace Converter
                                         }
                                         polyline.IsClosed = true;
                                         polyline.Color = AciColor.LightGray;
-                                        temple1.Entities.Add(polyline);
-                                        temple2.Entities.Add((LwPolyline)polyline.Clone());
+                                        pieceBlock.Entities.Add(polyline);
+                                        pieceWithNameBlock.Entities.Add((LwPolyline)polyline.Clone());
                                         text = new MText();
                                         text.Value = line.Name;
                                         text.Position = new Vector3(pieceX.Sum() / pieceX.Count - text.Value.Length * 0.5 * size, pieceY.Sum() / pieceY.Count, 0);
                                         text.Height = size;
-                                        temple2.Entities.Add(text);
+                                        pieceWithNameBlock.Entities.Add(text);
 
-                                        Insert tile = new Insert(temple1);
+                                        Insert tile = new Insert(pieceBlock);
                                         tileScheme.Entities.Add(tile);
 
-                                        Insert tileWithName = new Insert(temple2);
+                                        Insert tileWithName = new Insert(pieceWithNameBlock);
                                         tileSchemeWithName.Entities.Add(tileWithName);
 
                                         if (haveName && line.Name.EndsWith("E") && pos.Count == 4)
@@ -916,31 +896,31 @@ namespace Converter
                 //踢脚线
                 foreach (JArray baseboard in (JArray)((JObject)wallTile.GetValue("wallInfo")).GetValue("baseboard"))
                 {
-                    LwPolyline temple1 = new LwPolyline();
+                    LwPolyline baseboardLine = new LwPolyline();
                     foreach (JObject position in baseboard)
                     {
                         // Baseboard points are lowered by the wall height, so y=0 lies at the wall
                         // bottom in a frame whose origin is the top.
-                        temple1.Vertexes.Add(new LwPolylineVertex((double)position["x"] * 100, -height + (double)position["y"] * 100, 0));
+                        baseboardLine.Vertexes.Add(new LwPolylineVertex((double)position["x"] * 100, -height + (double)position["y"] * 100, 0));
                     }
-                    temple1.IsClosed = true;
-                    tileScheme.Entities.Add(temple1);
-                    tileSchemeWithName.Entities.Add((LwPolyline)temple1.Clone());
+                    baseboardLine.IsClosed = true;
+                    tileScheme.Entities.Add(baseboardLine);
+                    tileSchemeWithName.Entities.Add((LwPolyline)baseboardLine.Clone());
                 }
                 //补白
                 if (rawWall != null)
                 {
-                    LwPolyline temple2 = new LwPolyline();
+                    LwPolyline blankLine = new LwPolyline();
                     JArray contour = (JArray)((JObject)rawWall.GetValue("#blank")).GetValue("contour");
                     foreach (JObject position in contour)
                     {
                         // The same -height shift applies to the unpainted area, but here the
                         // points are also scaled by tileScale.
-                        temple2.Vertexes.Add(new LwPolylineVertex((double)position["x"] * 100 * tileScale, -height + (double)position["y"] * 100 * tileScale, 0));
+                        blankLine.Vertexes.Add(new LwPolylineVertex((double)position["x"] * 100 * tileScale, -height + (double)position["y"] * 100 * tileScale, 0));
                     }
-                    temple2.IsClosed = true;
-                    tileScheme.Entities.Add(temple2);
-                    tileSchemeWithName.Entities.Add((LwPolyline)temple2.Clone());
+                    blankLine.IsClosed = true;
+                    tileScheme.Entities.Add(blankLine);
+                    tileSchemeWithName.Entities.Add((LwPolyline)blankLine.Clone());
                 }
 
                 //排序
@@ -992,40 +972,40 @@ namespace Converter
                     var pos2 = (JObject)furn["pos2D"];
 
                     //家具比例块
-                    Block ro = new Block("房间" + index + "墙" + wallIndex + "家具" + (string)furn["id"] + DateTime.Now.ToString("yyyyMMddHHmmssfff"));
-                    // elect wraps an empty block but carries the fixture's position, scale and
+                    Block furnBlock = new Block("房间" + index + "墙" + wallIndex + "家具" + (string)furn["id"] + DateTime.Now.ToString("yyyyMMddHHmmssfff"));
+                    // furnInsert wraps an empty block but carries the fixture's position, scale and
                     // layer.
-                    Insert elect = new Insert(ro);
-                    elect.Position = new Vector3((double)pos2["x"] * 100, -height + (double)pos2["y"] * 100, 0);
-                    elect.Scale = new Vector3((double)scale2["x"], (double)scale2["y"], (double)scale2["z"]);
-                    Insert door3 = null;
+                    Insert furnInsert = new Insert(furnBlock);
+                    furnInsert.Position = new Vector3((double)pos2["x"] * 100, -height + (double)pos2["y"] * 100, 0);
+                    furnInsert.Scale = new Vector3((double)scale2["x"], (double)scale2["y"], (double)scale2["z"]);
+                    Insert frontInsert = null;
                     if (type == "window")
                     {
-                        door3 = getInsert(windowFront);
-                        door3.Layer = windowDoorLayer;
-                        elect.Layer = windowDoorLayer;
+                        frontInsert = getInsert(windowFront);
+                        frontInsert.Layer = windowDoorLayer;
+                        furnInsert.Layer = windowDoorLayer;
                         // Scales the front symbol so its drawn width and height equal box[0] and
                         // box[2] of the opening.
-                        door3.Scale = new Vector3((double)measure2[0] * 100 / windowSize[0], (double)measure2[2] * 100 / windowSize[1], 1);
-                        tileScheme.Entities.Add(elect);
-                        tileSchemeWithName.Entities.Add((Insert)elect.Clone());
+                        frontInsert.Scale = new Vector3((double)measure2[0] * 100 / windowSize[0], (double)measure2[2] * 100 / windowSize[1], 1);
+                        tileScheme.Entities.Add(furnInsert);
+                        tileSchemeWithName.Entities.Add((Insert)furnInsert.Clone());
                     }
                     else if (type == "door")
                     {
-                        door3 = getInsert(doorFront);
-                        door3.Layer = windowDoorLayer;
-                        elect.Layer = windowDoorLayer;
-                        door3.Scale = new Vector3((double)measure2[0] * 100 / doorSize[0], (double)measure2[2] * 100 / doorSize[1], 1);
-                        tileScheme.Entities.Add(elect);
-                        tileSchemeWithName.Entities.Add((Insert)elect.Clone());
+                        frontInsert = getInsert(doorFront);
+                        frontInsert.Layer = windowDoorLayer;
+                        furnInsert.Layer = windowDoorLayer;
+                        frontInsert.Scale = new Vector3((double)measure2[0] * 100 / doorSize[0], (double)measure2[2] * 100 / doorSize[1], 1);
+                        tileScheme.Entities.Add(furnInsert);
+                        tileSchemeWithName.Entities.Add((Insert)furnInsert.Clone());
                     }
-                    if (door3 != null)
+                    if (frontInsert != null)
                     {
                         // The symbol sits at pos2D, with Y lowered by the wall height like the
                         // baseboards.
-                        door3.Position = new Vector3((double)pos2["x"] * 100, -height + (double)pos2["y"] * 100, 0);
-                        tileScheme.Entities.Add(door3);
-                        tileSchemeWithName.Entities.Add((Insert)door3.Clone());
+                        frontInsert.Position = new Vector3((double)pos2["x"] * 100, -height + (double)pos2["y"] * 100, 0);
+                        tileScheme.Entities.Add(frontInsert);
+                        tileSchemeWithName.Entities.Add((Insert)frontInsert.Clone());
                     }
 
 
@@ -1046,10 +1026,10 @@ namespace Converter
             {
                 // LineFormula keeps the wall line and its index, so the flag lookup matches the
                 // edge order.
-                var invert = new LineFormula(wall[i]);
-                invert.index = i;
-                invert.pointFlag = (int)pointFlags[i];
-                wallLine.Add(invert);
+                var wallFormula = new LineFormula(wall[i]);
+                wallFormula.index = i;
+                wallFormula.pointFlag = (int)pointFlags[i];
+                wallLine.Add(wallFormula);
             }
             ////2.计算起始索引
             //边线起始索引
@@ -1070,9 +1050,9 @@ namespace Converter
             //方向标识块
             Block directionBlock = new Block("房间" + index + "墙面方向标识");
             var lastRotation = wallLine[0].rotation;
-            var convertor = "ABCDEFGHIJKLMNOPQRSTUVWXYZ".ToArray();
+            var letters = "ABCDEFGHIJKLMNOPQRSTUVWXYZ".ToArray();
             //运用数组的索引访问
-            int index2 = 0;
+            int letterIndex = 0;
             foreach (LineFormula ll in wallLine)
             {
                 //仅采用当角度有变化才换行
@@ -1083,14 +1063,14 @@ namespace Converter
                     // The letter goes 400 back along the line direction from the midpoint of the
                     // face's end points.
                     text.Position = new Vector3((lastStart.X + lastStart2.X) / 2 - Math.Cos(ll.rotation) * 400, (lastStart.Y + lastStart2.Y) / 2 - Math.Sin(ll.rotation) * 400, 0);
-                    text.Value = convertor[index2]  + "面";
+                    text.Value = letters[letterIndex]  + "面";
                     text.Height = 200;
                     text.Layer = dimLayer;
                     directionBlock.Entities.Add(text);
                     lastStart = ll.line.EndPoint;
                     lastStart2 = ll.line.StartPoint;
                     lastRotation = ll.rotation;
-                    index2++;
+                    letterIndex++;
                 }
                 // lastStart2 follows the latest line, so the midpoint spans the whole run of
                 // collinear lines.
@@ -1100,7 +1080,7 @@ namespace Converter
             MText text2 = new MText();
             // The final face is lettered after the loop with the last line's rotation.
             text2.Position = new Vector3((lastStart.X + lastStart2.X) / 2 - Math.Cos(wallLine[wallLine.Count - 1].rotation) * 400, (lastStart.Y + lastStart2.Y) / 2 - Math.Sin(wallLine[wallLine.Count - 1].rotation) * 400, 0);
-            text2.Value = convertor[index2]  + "面";
+            text2.Value = letters[letterIndex]  + "面";
             text2.Height = 200;
             text2.Layer = dimLayer;
             directionBlock.Entities.Add(text2);
@@ -1120,7 +1100,7 @@ namespace Converter
 
             //墙立面图绘制横向偏移量
             double xOffset1 = -250 * scale - ((pointCount - 1) / 4 * 1600 * scale);
-            double xOffset2 = 550 % scale - ((pointCount - 1) / 4 * 1600 * scale);
+            double xOffset2 = 550 * scale - ((pointCount - 1) / 4 * 1600 * scale);
 
             //绘制总块
             var jj = 0;
