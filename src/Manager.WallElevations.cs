@@ -131,8 +131,8 @@ namespace Converter
             wall.Vertexes.Add(new LwPolylineVertex(0, 0));
 
             double lastLengthCount = 0;
-            double wallCount = 0;
-            Dictionary<int, double> wallCountDict = new Dictionary<int, double>();
+            double joinedLength = 0;
+            Dictionary<int, double> joinedLengthDict = new Dictionary<int, double>();
 
             foreach (LineFormula lineFormula in lineFormulaList)
             {
@@ -143,13 +143,13 @@ namespace Converter
                 if (lineFormula.pointFlag == 0)
                 {
                     //强制性墙体，后续有拼接
-                    wallCount += lineFormula.length;
+                    joinedLength += lineFormula.length;
                 }
                 else
                 {
                     //铺贴拼接
-                    wallCountDict.Add(lineFormula.index, lineFormula.length + wallCount);
-                    wallCount = 0;
+                    joinedLengthDict.Add(lineFormula.index, lineFormula.length + joinedLength);
+                    joinedLength = 0;
                 }
             }
 
@@ -163,7 +163,7 @@ namespace Converter
                     Insert wallTileInsert = wallTileDictionary[lineFormula.index];
                     // Shifting back by the joined length puts the tile's left edge at the start of
                     // its run, not at the end of the segment.
-                    wallTileInsert.Position = new Vector3(lastLengthCount - wallCountDict[lineFormula.index], wallHeight, 0);
+                    wallTileInsert.Position = new Vector3(lastLengthCount - joinedLengthDict[lineFormula.index], wallHeight, 0);
                     wallblock.Entities.Add(wallTileInsert);
                 }
             }
