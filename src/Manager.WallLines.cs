@@ -56,12 +56,9 @@ namespace Converter
                 JArray walls = (JArray)((JObject)json.GetValue("OutWall")).GetValue("WallPoints");
 
                 //整理整面墙线并添加在dxf文件中
-                List<Double> Xs = new List<double>();
-                List<Double> Ys = new List<double>();
                 List<LineFormula> lineFormulas = new List<LineFormula>();
                 // The outer wall points form a closed ring: the last point joins back to the first
-                // through the modulo. Xs and Ys collect every segment end, so each point appears
-                // twice.
+                // through the modulo.
                 for (int i = 0; i < walls.Count; ++i)
                 {
                     LineFormula lf = new LineFormula((Double)((JObject)walls[(i + 1) % walls.Count]).GetValue("X"),
@@ -69,10 +66,6 @@ namespace Converter
                         (Double)((JObject)walls[i]).GetValue("X"),
                         (Double)((JObject)walls[i]).GetValue("Y"));
                     lineFormulas.Add(lf);
-                    Xs.Add((Double)((JObject)walls[i]).GetValue("X"));
-                    Ys.Add((Double)((JObject)walls[i]).GetValue("Y"));
-                    Xs.Add((Double)((JObject)walls[(i + 1) % walls.Count]).GetValue("X"));
-                    Ys.Add((Double)((JObject)walls[(i + 1) % walls.Count]).GetValue("Y"));
                 }
 
                 // Both offsets are 0, so every subtraction below leaves coordinates unchanged.
@@ -87,8 +80,7 @@ namespace Converter
                 }
 
                 //获取要素图层信息
-                JObject rst = new JObject();
-                JArray singleLinesArray = new JArray();
+                JArray roomArray = new JArray();
 
 
 
@@ -139,7 +131,6 @@ namespace Converter
                     //进行分类
                     JArray lines = new JArray();
 
-                    List<Line> elevatorRooms = new List<Line>();
                     for (int i = 0; i < _lineFormulas.Count; ++i)
                     {
 
@@ -421,10 +412,10 @@ namespace Converter
 
                     }
 
-                    JArray lines_1 = new JArray();
-                    JArray lines_2 = new JArray();
+                    JArray resultLines = new JArray();
+                    JArray singleLines = new JArray();
                     //将一些可以拼接在一起的线段拼在一起
-                    JObject tmp = null;
+                    JObject pendingLine = null;
                     for (int lineIndex = 0; lineIndex < lines.Count; lineIndex++)
                     {
                         JObject currentLine = (JObject)lines[lineIndex];
@@ -432,42 +423,42 @@ namespace Converter
                             (Double)((JObject)currentLine["endPoint"])["x"], (Double)((JObject)currentLine["endPoint"])["y"]);
 
 
-                        if (tmp == null)
+                        if (pendingLine == null)
                         {
-                            tmp = currentLine;
+                            pendingLine = currentLine;
                             continue;
                         }
 
-                        LineFormula t = new LineFormula((Double)((JObject)tmp["startPoint"])["x"], (Double)((JObject)tmp["startPoint"])["y"],
-                            (Double)((JObject)tmp["endPoint"])["x"], (Double)((JObject)tmp["endPoint"])["y"]);
+                        LineFormula pending = new LineFormula((Double)((JObject)pendingLine["startPoint"])["x"], (Double)((JObject)pendingLine["startPoint"])["y"],
+                            (Double)((JObject)pendingLine["endPoint"])["x"], (Double)((JObject)pendingLine["endPoint"])["y"]);
 
                         // Adjacent output lines are merged only when they point the same way
                         // within 0.001 degrees and have the same width within 0.001. The merged
-                        // line keeps tmp's start and takes the current line's end.
-                        if (Math.Abs((cur.rotation - t.rotation + 360) % 360) < 1 || Math.Abs((cur.rotation - t.rotation + 360) % 360) > 359)
+                        // line keeps pendingLine's start and takes the current line's end.
+                        if (Math.Abs((cur.rotation - pending.rotation + 360) % 360) < 1 || Math.Abs((cur.rotation - pending.rotation + 360) % 360) > 359)
                         {
-                            if (Math.Abs(cur.rotation - t.rotation) < 0.001)
+                            if (Math.Abs(cur.rotation - pending.rotation) < 0.001)
                             {
-                                if (Math.Abs(((Double)currentLine["width"] - (Double)tmp["width"])) < 0.001)
+                                if (Math.Abs(((Double)currentLine["width"] - (Double)pendingLine["width"])) < 0.001)
                                 {
-                                    tmp.Remove("endPoint");
-                                    tmp.Add("endPoint", currentLine["endPoint"]);
+                                    pendingLine.Remove("endPoint");
+                                    pendingLine.Add("endPoint", currentLine["endPoint"]);
                                     continue;
                                 }
                             }
                         }
-                        lines_1.Add(tmp);
-                        tmp = currentLine;
+                        resultLines.Add(pendingLine);
+                        pendingLine = currentLine;
 
                     }
-                    // The last pending line is flushed here. With no lines at all, lines_1 stays
+                    // The last pending line is flushed here. With no lines at all, resultLines stays
                     // empty.
-                    if (tmp != null)
+                    if (pendingLine != null)
                     {
-                        lines_1.Add(tmp);
+                        resultLines.Add(pendingLine);
                     }
-                    lines = lines_1;
-                    lines_1 = new JArray();
+                    lines = resultLines;
+                    resultLines = new JArray();
 
                     for (int lineIndex = 0; lineIndex < lines.Count; lineIndex++)
                     {
@@ -487,7 +478,7 @@ namespace Converter
                             (Double)((JObject)underlyingLine["endPoint"])["x"], (Double)((JObject)underlyingLine["endPoint"])["y"]);
                         // Next is a line pointing back the opposite way, 180 degrees give or take
                         // 1. The longer of the two is trimmed to where the shorter one ends. The
-                        // shorter one goes to lines_2 as a single line, and both indices are used
+                        // shorter one goes to singleLines as a single line, and both indices are used
                         // up.
                         if (lineIndex + 1 < lines.Count && ((next.rotation - cur.rotation + 360) % 360) > 179 && ((next.rotation - cur.rotation + 360) % 360) < 181)
                         {
@@ -513,14 +504,14 @@ namespace Converter
                                     currentLine.Add("endPoint", endPoint);
                                 }
                                 //nextLine不能以任何方式修饰currentLine了，直接舍弃
-                                lines_2.Add(nextLine);
+                                singleLines.Add(nextLine);
                             }
                             else
                             {
                                 // The current line is shorter, so it becomes the single line. The
                                 // next line's start is pulled onto the current line's start along
                                 // the same axis, and the next line continues in its place.
-                                lines_2.Add(currentLine);
+                                singleLines.Add(currentLine);
                                 if ((((cur.rotation + 360) % 360) < 181 && ((cur.rotation + 360) % 360) > 179) || (((cur.rotation + 360) % 360) < 1 && ((cur.rotation + 360) % 360) >= 0 || ((cur.rotation + 360) % 360) < 360 && ((cur.rotation + 360) % 360) > 359))
                                 {
                                     JObject startPoint = new JObject();
@@ -546,7 +537,7 @@ namespace Converter
                             }
                             lineIndex++;
 
-                            lines_1.Add(currentLine);
+                            resultLines.Add(currentLine);
                             continue;
 
                         }
@@ -572,14 +563,14 @@ namespace Converter
                                     currentLine.Add("endPoint", endPoint);
                                 }
                                 //把underlyingLine放入lines_2
-                                lines_2.Add(underlyingLine);
-                                lines_1.Add(currentLine);
-                                lines_1.Add(nextLine);
+                                singleLines.Add(underlyingLine);
+                                resultLines.Add(currentLine);
+                                resultLines.Add(nextLine);
 
                             }
                             else
                             {
-                                lines_2.Add(currentLine);
+                                singleLines.Add(currentLine);
 
 
                                 if ((((cur.rotation + 360) % 360) < 181 && ((cur.rotation + 360) % 360) > 179) || (((cur.rotation + 360) % 360) < 1 && ((cur.rotation + 360) % 360) >= 0 || ((cur.rotation + 360) % 360) < 360 && ((cur.rotation + 360) % 360) > 359))
@@ -604,12 +595,12 @@ namespace Converter
                                     currentLine = underlyingLine;
                                 }
 
-                                lines_1.Add(nextLine);
-                                lines_1.Add(currentLine);
+                                resultLines.Add(nextLine);
+                                resultLines.Add(currentLine);
 
                             }
                             // This skips the next two lines because they have already been written
-                            // or moved to lines_2. Partners are only taken before the list's end, so
+                            // or moved to singleLines. Partners are only taken before the list's end, so
                             // the first lines, already written, are not paired again.
                             lineIndex += 2;
                             continue;
@@ -618,17 +609,17 @@ namespace Converter
                         }
                         else
                         {
-                            lines_1.Add(currentLine);
+                            resultLines.Add(currentLine);
                         }
                     }
                     lines.Clear();
-                    for (int idx = 0; idx < lines_1.Count; ++idx)
+                    for (int idx = 0; idx < resultLines.Count; ++idx)
                     {
-                        JObject currentLine = (JObject)lines_1[idx];
+                        JObject currentLine = (JObject)resultLines[idx];
                         LineFormula cur = new LineFormula((Double)((JObject)currentLine["startPoint"])["x"], (Double)((JObject)currentLine["startPoint"])["y"],
                             (Double)((JObject)currentLine["endPoint"])["x"], (Double)((JObject)currentLine["endPoint"])["y"]);
                         lines.Add(currentLine);
-                        JObject nextLine = (JObject)lines_1[(idx + 1) % lines_1.Count];
+                        JObject nextLine = (JObject)resultLines[(idx + 1) % resultLines.Count];
                         LineFormula next = new LineFormula((Double)((JObject)nextLine["startPoint"])["x"], (Double)((JObject)nextLine["startPoint"])["y"],
                             (Double)((JObject)nextLine["endPoint"])["x"], (Double)((JObject)nextLine["endPoint"])["y"]);
 
@@ -642,31 +633,31 @@ namespace Converter
                             ) < 0.001))
                         {
 
-                            JObject nl = new JObject();
-                            nl.Add("startPoint", currentLine["endPoint"]);
-                            nl.Add("endPoint", nextLine["startPoint"]);
-                            LineFormula newLine = new LineFormula((Double)((JObject)nl["startPoint"])["x"], (Double)((JObject)nl["startPoint"])["y"],
-                                (Double)((JObject)nl["endPoint"])["x"], (Double)((JObject)nl["endPoint"])["y"]);
+                            JObject gapLine = new JObject();
+                            gapLine.Add("startPoint", currentLine["endPoint"]);
+                            gapLine.Add("endPoint", nextLine["startPoint"]);
+                            LineFormula newLine = new LineFormula((Double)((JObject)gapLine["startPoint"])["x"], (Double)((JObject)gapLine["startPoint"])["y"],
+                                (Double)((JObject)gapLine["endPoint"])["x"], (Double)((JObject)gapLine["endPoint"])["y"]);
 
                             // A connecting line that runs along one of its neighbours takes that
                             // neighbour's width. If it runs along neither, its width is 0.
                             if (Math.Abs(newLine.rotation - cur.rotation + 360) % 360 < 1 || Math.Abs(newLine.rotation - cur.rotation + 360) % 360 > 359)
                             {
-                                nl.Add("width", currentLine["width"]);
+                                gapLine.Add("width", currentLine["width"]);
                             }
                             else if (Math.Abs(newLine.rotation - next.rotation + 360) % 360 < 1 || Math.Abs(newLine.rotation - next.rotation + 360) % 360 > 359)
                             {
-                                nl.Add("width", nextLine["width"]);
+                                gapLine.Add("width", nextLine["width"]);
                             }
                             else
                             {
-                                nl.Add("width", 0);
+                                gapLine.Add("width", 0);
                             }
 
 
 
 
-                            lines.Add(nl);
+                            lines.Add(gapLine);
                         }
 
                     }
@@ -686,7 +677,7 @@ namespace Converter
 
                     // Single lines are drawn in the whole-plan drawing only. They are written to
                     // the JSON separately under singleLines.
-                    foreach (JObject obj in lines_2)
+                    foreach (JObject obj in singleLines)
                     {
                         LineFormula curL = new LineFormula((Double)((JObject)obj["startPoint"])["x"] * 100, (Double)((JObject)obj["startPoint"])["y"] * 100,
                         (Double)((JObject)obj["endPoint"])["x"] * 100, (Double)((JObject)obj["endPoint"])["y"] * 100);
@@ -699,8 +690,8 @@ namespace Converter
                     // whole-plan drawing.
                     dxf_room.Save(roomDxfPath(file, index));
                     singleFloor.Add("wallLines", lines);
-                    singleFloor.Add("singleLines", lines_2);
-                    singleLinesArray.Add(singleFloor);
+                    singleFloor.Add("singleLines", singleLines);
+                    roomArray.Add(singleFloor);
                 }
 
 
@@ -710,16 +701,16 @@ namespace Converter
 
                 // The output name is the input name without its extension, plus "out.json", in the
                 // same folder. For example, plan.json gives planout.json.
-                string json_ = Path.Combine(Path.GetDirectoryName(nowFile), Path.GetFileNameWithoutExtension(nowFile) + "out.json");
-                using (FileStream fs = File.Create(json_))
+                string outFile = Path.Combine(Path.GetDirectoryName(nowFile), Path.GetFileNameWithoutExtension(nowFile) + "out.json");
+                using (FileStream fs = File.Create(outFile))
                 {
                     // UTF8Encoding(true) makes GetBytes return the text bytes only. The byte order
                     // mark comes from GetPreamble, which is not called here.
-                    Byte[] result = new UTF8Encoding(true).GetBytes(singleLinesArray.ToString(Formatting.None));
+                    Byte[] result = new UTF8Encoding(true).GetBytes(roomArray.ToString(Formatting.None));
                     fs.Write(result, 0, result.Length);
                 }
 
-                return json_;
+                return outFile;
             }
             catch (Exception e)
             {
