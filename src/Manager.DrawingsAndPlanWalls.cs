@@ -22,7 +22,7 @@ namespace Converter
         /// Rebuilds the first block reference of the drawing as a new block and saves it over the
         /// input file. It returns the path on success, or an empty string if anything throws.
         /// </summary>
-        public static string convertDxfToJs(string file)
+        public static string rebuildDxfBlock(string file)
         {
             try{
 

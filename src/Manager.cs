@@ -40,7 +40,7 @@ namespace Converter
                 AppLog.Debug("转文件：" + file);
                 if (Path.GetExtension(file).ToUpper() == ".JS")
                 {
-                    convertJsToDwg(file);
+                    convertJsToDxf(file);
                 }
                 else if (Path.GetExtension(file).ToUpper() == ".DWG")
                 {
@@ -48,7 +48,7 @@ namespace Converter
                 }
                 else if (Path.GetExtension(file).ToUpper() == ".DXF")
                 {
-                    convertDxfToJs(file);
+                    rebuildDxfBlock(file);
                 }
                 else if (Path.GetExtension(file).ToUpper() == ".JSON")
                 {
@@ -60,7 +60,7 @@ namespace Converter
             }
         }
 
-        public static string convertJsToDwg(string file)
+        public static string convertJsToDxf(string file)
         {
             try
             {
