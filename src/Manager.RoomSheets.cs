@@ -21,7 +21,7 @@ namespace Converter
         /// </summary>
         private static void exportSingleRoomTileData(object args, ref DxfDocument dxf, ref double totalXOffset, ref double totalYOffset)
         {
-            //第一步，解析房间数据
+            //解析房间数据
             object[] arr = (object[])args;
             string workpath = (string)arr[0];
             int index = (int)arr[1];
@@ -101,7 +101,7 @@ namespace Converter
                 tileLabel.Height = 300;
                 dxf.AddEntity(tileLabel);
             }
-            //第二步绘制地面
+            //绘制地面
             //铺贴纸比例定标距
             double tileScale = 1;
             // tileScale defaults to 1 and multiplies every tile coordinate below, but not the room
@@ -673,7 +673,7 @@ namespace Converter
             Insert decorateDrawing2 = new Insert(floorNameBlock);
             decorateDrawing2.Position = new Vector3(800 * scale - ((pointCount - 1) / 4 * 1600 * scale), -(pointYs.Max() - pointYs.Min()) / 2 - 1500 - 1000 + totalYOffset, 0);
             dxf.AddEntity(decorateDrawing2);
-            //第三步绘制墙体
+            //绘制墙体
             //获取房间顶点状态
             JArray pointFlags = (JArray)roomObj.GetValue("pointFlags");
 
@@ -717,12 +717,12 @@ namespace Converter
                         continue;
                     foreach (JProperty line in ((JObject)wallTile.GetValue(curve.Name)).Properties())
                     {
-                        //1读取墙绿坐标
+                        //读取墙绿坐标
                         var offsets = (JArray)((JObject)((JObject)wallTile.GetValue(curve.Name)).GetValue(line.Name)).GetValue("offsets");
                         bool isBorder = false;
                         if (((JObject)((JObject)wallTile.GetValue(curve.Name)).GetValue(line.Name)).TryGetValue("isBorder", out jt))
                             isBorder = true;
-                        //2查找对应的贴砖块
+                        //查找对应的贴砖块
                         if (blockDic2.ContainsKey(curve.Name + line.Name))
                         {
                             Block greenBlock = blockDic2[curve.Name + line.Name];
@@ -1021,7 +1021,7 @@ namespace Converter
             }
 
 
-            //1.填充数组
+            //填充数组
             for (int i = 0; i < wall.Count; i++)
             {
                 // LineFormula keeps the wall line and its index, so the flag lookup matches the
@@ -1031,7 +1031,7 @@ namespace Converter
                 wallFormula.pointFlag = (int)pointFlags[i];
                 wallLine.Add(wallFormula);
             }
-            ////2.计算起始索引
+            //计算起始索引
             //边线起始索引
             int lineIndex = 0;
             // Rotates the list until the first line has a non-zero flag, so lettering starts at a
@@ -1042,9 +1042,9 @@ namespace Converter
                 wallLine.Insert(0, wallLine[wallLine.Count - 1]);
                 wallLine.RemoveAt(wallLine.Count - 1);
             }
-            //3反方向排序
+            //反方向排序
             wallLine.Reverse();
-            //4.解析墙的方向标识，上一个线的终点，下一个线的起点，当前线相反
+            //解析墙的方向标识，上一个线的终点，下一个线的起点，当前线相反
             Vector3 lastStart = wallLine[0].line.EndPoint;
             Vector3 lastStart2 = wallLine[0].line.StartPoint;
             //方向标识块
@@ -1090,7 +1090,7 @@ namespace Converter
             directionDrawing.Position = new Vector3(-100 * scale - (pointCount - 1) / 4 * 1600 * scale, -(pointYs.Max() - pointYs.Min()) / 2 - 1500 - 1000 + totalYOffset, 0);
             dxf.AddEntity(directionDrawing);
 
-            //5.绘制偏移总块
+            //绘制偏移总块
             List<double> xOffsets = new List<double>();
             // Each call fills its own xOffsets list with per-wall widths, consumed in the same
             // order below.

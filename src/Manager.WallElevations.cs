@@ -126,7 +126,7 @@ namespace Converter
         private static Insert drawWallInsert(string blockName, Dictionary<int, Insert> wallTileDictionary, List<LineFormula> lineFormulaList, double wallHeight)
         {
             Block wallblock = new Block(blockName);
-            //1号绘制
+            //绘制
             LwPolyline wall = new LwPolyline();
             wall.Vertexes.Add(new LwPolylineVertex(0, 0));
 
